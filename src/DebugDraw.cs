@@ -2,6 +2,7 @@ using System.Drawing;
 using SFML.Graphics;
 using SFML.Window;
 using SFML.Audio;
+using Color = SFML.Graphics.Color;
 using System.Collections.Generic;
 
 namespace bounty1

@@ -39,7 +39,7 @@ namespace bounty1
                         Localization.Get("gametitle") + " Catastrophic Error", System.Windows.Forms.MessageBoxButtons.YesNo) == System.Windows.Forms.DialogResult.Yes)
                     {
                         string subject = string.Format("[{0} crash]", Localization.Get("gametitle"));
-                        if (Helpers.SendEmail(subject, exception))
+                        if (Helpers.SendEmail(subject, exception, null))
                         {
                             System.Windows.Forms.MessageBox.Show("Message has been sent to TeltavelGames.com.\n\n" + Localization.Get("gametitle") + " will now shut down.", "Message sent");
                         }
@@ -59,6 +59,8 @@ namespace bounty1
             Globals.optionsData = StorageManager.LoadOptions();
             screenManager = new ScreenManager(args);
 			screenManager.AddScreen(new LoadScreen());
+            if (!string.IsNullOrEmpty(mod))
+                Globals.contentFolders = new[] { "base", StorageManager.GetModFullPath(mod) };
 
 
             long thenTime = 0;

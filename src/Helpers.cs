@@ -1400,7 +1400,7 @@ namespace bounty1
         {
             try
             {
-                return System.Runtime.InteropServices.Marshal.PtrToStringAnsi(Gl.glGetString(stringtype));
+                return Gl.glGetString(stringtype);
             }
             catch
             {

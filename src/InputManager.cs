@@ -361,7 +361,7 @@ namespace bounty1
 		{
 			if (controltype == ControlType.mouse)
 			{
-				if (buttonaction == ButtonAction.normal)
+				if (buttonaction == ButtonAction.button0)
 				{
 					return (MouseLeftClick);
 				}
@@ -372,7 +372,7 @@ namespace bounty1
 			}
 			else
 			{
-				if (buttonaction == ButtonAction.normal)
+				if (buttonaction == ButtonAction.button0)
 				{
 					// ControlType values after mouse start at 1, so subtracting 1 gives the
 					// joystick slot; joystick1 maps to slot 0.

@@ -51,7 +51,7 @@ namespace bounty1
 
         public LoadScreen()
         {
-            // Asset loading only looks in "base" from here on.
+            // Asset loading looks in "base"; Game1 adds a -mod folder after it.
             Globals.contentFolders = new[] { "base" };
 
             Helpers.GetScreenCenter();

@@ -17,7 +17,7 @@ namespace bounty1
 		{
 			idleTimer -= elapsedTime;
 			
-			if (locomotionState == BaseMoveable.DIRECTION.NONE && idleTimer <= 0)
+			if (locomotionState == LocomotionState.idle && idleTimer <= 0)
 			{
 				// The timer is rearmed before the validity checks, so a bad pick waits 1–4 s
 				// before the next try.

@@ -136,7 +136,7 @@ namespace bounty1
             moveSpeed = 1f;
             string[] soundnames = new[] { "ringtone_song_a", "ringtone_song_b" };
             // RandInt upper bound is used as exclusive here so both sounds can be picked.
-            ringtone = AudioManager.GetSound(soundnames[Helpers.RandInt(0, soundnames.Length)]);
+            ringtone = AudioManager.GetSound(soundnames[Helpers.RandInt(0, soundnames.Length)]) ?? new SFML.Audio.Sound();
             ringtone.Loop = true;
             ringtone.RelativeToListener = false;
             ringtone.Volume = Globals.optionsData.soundVolume;
@@ -304,7 +304,7 @@ namespace bounty1
                     bountyMoveState = BountyMoveState.warpDone;
 
                     //> tell player it's escaped
-                    Globals.player.GetMessenger.AddTextMessage("BOUNTY STATION", $"{ownerJob.GetName} escaped into the warp gate. Tough break, bounty hunter.");
+                    Globals.player.GetMessenger.AddTextMessage("BOUNTY STATION", $"{ownerJob.GetName} escaped into the warp gate. Tough break, bounty hunter.", null, 0);
                 }
                 return; //skip the updateAI
             }
@@ -347,7 +347,7 @@ namespace bounty1
                     idleTimer -= elapsedTime;
                 }
                
-                if (locomotionState == LocomotionState.stop && bountyMoveState == BountyMoveState.idle)
+                if (locomotionState == LocomotionState.idle && bountyMoveState == BountyMoveState.idle)
                 {
                     // Idle timer is reset before the checks, so a rejected spot still waits 2000
                     // ms before the next try.
@@ -382,7 +382,7 @@ namespace bounty1
             }
 
             //if it has completed its movement and is escaping
-            if (bountyMoveState == BountyMoveState.escaping && locomotionState == LocomotionState.stop )
+            if (bountyMoveState == BountyMoveState.escaping && locomotionState == LocomotionState.idle )
             {
                 if (targetShip != null && hitpoints > 0) //if you have a ship and there is one available, then blast off from within the planet
                 {
@@ -395,7 +395,7 @@ namespace bounty1
                         targetShip.BlastOff();
 
                         string message = $"{ownerJob.GetName} ({ownerJob.GetNPCBounty.GetHitpoints} HP) hijacked a ship. Continue pursuit in outer space!";
-                        Globals.player.GetMessenger.AddTextMessage("BOUNTY STATION", message);
+                        Globals.player.GetMessenger.AddTextMessage("BOUNTY STATION", message, null, 0);
 
                         //stop the burner phone
                         if (ringtone.Status == SFML.Audio.SoundStatus.Paused || ringtone.Status == SFML.Audio.SoundStatus.Playing)
@@ -461,7 +461,7 @@ namespace bounty1
             if (hitpoints > MIN_COMBAT_HP && Globals.didContactTutorial == false)
             {
                 Globals.didContactTutorial = true;
-                Globals.player.GetMessenger.AddTextMessage("BOUNTY STATION", "To get backup assistance, open your phone and call a CONTACT.");
+                Globals.player.GetMessenger.AddTextMessage("BOUNTY STATION", "To get backup assistance, open your phone and call a CONTACT.", null, 0);
             }
         }
         /// <summary>

@@ -25,7 +25,7 @@ namespace bounty1
 		private void GenerateRawFileListing()
 		{
 			// GET ENTIRE TEXT FILE
-			string fileString = Helpers.GetFileContents(Helpers.ContentPath("base", NAMEFILE));
+			string fileString = Helpers.GetFileContents(Helpers.ContentPath(new[] { "base" }, NAMEFILE));
 			// On a missing or empty file, nameBank and nameDictionary stay null.
 			if (fileString == null || fileString.Length <= 0)
 			{

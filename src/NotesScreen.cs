@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using SFML.Graphics;
 using SFML.Window;
 using SFML.Audio;
+using Color = SFML.Graphics.Color;
 
 namespace bounty1
 {

@@ -78,7 +78,7 @@ namespace bounty1
 
             // Recreating the window loses the 3D state, so Initialize3D must follow the window
             // change.
-            Screenmanager.ChangeAppWindow(false);
+            Screenmanager.ChangeAppWindow(false, null);
 
             //reset the shader
             DrawManager.Initialize3D();
@@ -95,7 +95,7 @@ namespace bounty1
             Globals.optionsData.videoWidth = (int)VideoMode.FullscreenModes[index].Width;
             Globals.optionsData.videoHeight = (int)VideoMode.FullscreenModes[index].Height;
 
-            Screenmanager.ChangeAppWindow(false);
+            Screenmanager.ChangeAppWindow(false, null);
 
             //reset the shader
             DrawManager.Initialize3D();

@@ -178,8 +178,6 @@ namespace bounty1
 
             PhoneButton btnAssist = new PhoneButton(0, 0, SCREENWIDTH, BUTTONHEIGHT, OnClickAssist);
             btnAssist.SetName("ASK FOR ASSIST");
-            // Only btnAssist gets parameter1. The other three buttons keep the default value, so
-            // their handlers read that default as the buddy index.
             btnAssist.parameter1 = idx;
             // The four action buttons stack at 90, 120, 150 and 180 pixels below the screen top,
             // one BUTTONHEIGHT apart. MARGIN_LEFT and 60 are used only as pixel offsets here.
@@ -187,14 +185,17 @@ namespace bounty1
                     , (int)phoneScreen.Position.Y + MARGIN_LEFT);
             PhoneButton btnDate = new PhoneButton(0, 0, SCREENWIDTH, BUTTONHEIGHT, OnClickDate);
             btnDate.SetName("GO OUT ON DATE");
+            btnDate.parameter1 = idx;
             btnDate.SetPosition((int)(phoneScreen.Position.X + phoneScreen.Size.X / 2)
                     , (int)phoneScreen.Position.Y + MARGIN_LEFT + BUTTONHEIGHT);
             PhoneButton btnFuel = new PhoneButton(0, 0, SCREENWIDTH, BUTTONHEIGHT, OnClickFuel);
             btnFuel.SetName("GET FUEL");
+            btnFuel.parameter1 = idx;
             btnFuel.SetPosition((int)(phoneScreen.Position.X + phoneScreen.Size.X / 2)
                     , (int)phoneScreen.Position.Y + MARGIN_LEFT + 60);
             PhoneButton btnDog = new PhoneButton(0, 0, SCREENWIDTH, BUTTONHEIGHT, OnClickDog);
             btnDog.SetName("GET RANDOM DOG");
+            btnDog.parameter1 = idx;
             btnDog.SetPosition((int)(phoneScreen.Position.X + phoneScreen.Size.X / 2)
                     , (int)phoneScreen.Position.Y + MARGIN_LEFT + MARGIN_LEFT);
 
@@ -342,7 +343,7 @@ namespace bounty1
             infotext.DisplayedString = string.Format("{0}\nBOUNTY: ${1}\nEXPIRE: {2}\nFAIL FEE: ${3}\n\nKNOWN ASSOCIATES:",
                 Globals.player.GetActiveBounties[idx].GetName,
                 Globals.player.GetActiveBounties[idx].GetBounty,
-                Helpers.ParseDate(Globals.player.GetActiveBounties[idx].GetExpiration),
+                Helpers.ParseDate(Globals.player.GetActiveBounties[idx].GetExpiration, Globals.DEFAULTYEAR),
                 Globals.player.GetActiveBounties[idx].GetLatefee);
 
             for (int i = 0; i < bountybuttons.Count; ++i)

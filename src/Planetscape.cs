@@ -99,8 +99,7 @@ namespace bounty1
                 // spawn new only if not on run
                 if (!Globals.player.GetActiveBounties[i].IsOnTheRun)
                 {
-                    // is this bounty belongs to this planet?
-                    if (!planet.GetEntities.Contains(Globals.player.GetActiveBounties[i].GetNPCBounty))
+                    if (Globals.player.GetActiveBounties[i].GetNPCBounty.GetPlanet == planet && !planet.GetEntities.Contains(Globals.player.GetActiveBounties[i].GetNPCBounty))
                     {
                         // spawn it randomly in own region
                         Cardinal9 c9 = Globals.player.GetActiveBounties[i].GetNPCBounty.GetRegion;
@@ -272,6 +271,7 @@ namespace bounty1
                     target.Y = origin.Y + (float)Math.Sin(radians) * (Globals.TILESIZE * 24);
 
                     NPC_Ship_Baddie shipBaddie = new NPC_Ship_Baddie(bounty.GetOwnerJob);
+                    shipBaddie.ownerNPCBuddy = (NPC_Buddy)planet.GetEntities.Find(ent => ent.GetType() == typeof(NPC_Buddy));
                     shipBaddie.SetPositionAbsolute(target);
                     Globals.universescape.GetEntityList.Add(shipBaddie);
                     spawnSucceeds = true;

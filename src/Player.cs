@@ -103,10 +103,10 @@ namespace bounty1
             carryButton.SetName("CARRY BOUNTY");
             carryButton.active = false;
 
-            heartbeatSlow = AudioManager.GetSound("heartbeat0");
+            heartbeatSlow = AudioManager.GetSound("heartbeat0") ?? new Sound();
             heartbeatSlow.Loop = true;
             heartbeatSlow.Volume = Globals.optionsData.soundVolume;
-            heartbeatFast = AudioManager.GetSound("heartbeat1");
+            heartbeatFast = AudioManager.GetSound("heartbeat1") ?? new Sound();
             heartbeatFast.Loop = true;
             heartbeatFast.Volume = Globals.optionsData.soundVolume;
 

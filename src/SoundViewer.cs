@@ -60,7 +60,7 @@ namespace bounty1
         private MenuButton[] GenerateButtons(string[] filter)
         {
             List<MenuButton> list = new List<MenuButton>();
-            for (int i = 0; i < AudioManager.soundcues.Length; i++)
+            for (int i = 0; AudioManager.soundcues != null && i < AudioManager.soundcues.Length; i++)
             {
                 string cueName = AudioManager.soundcues[i].CueName;
                 int count = AudioManager.soundcues[i].Sounds.Length;

@@ -48,7 +48,7 @@ namespace bounty1
 
             size = 192;
 
-            warpSound = AudioManager.GetSound("warpgate");
+            warpSound = AudioManager.GetSound("warpgate") ?? new Sound();
             warpSound.Volume = (float)Globals.optionsData.soundVolume;
             warpSound.Loop = true;
           
