@@ -1,0 +1,149 @@
+using System;
+using System.Collections.Concurrent;
+using System.Diagnostics;
+using System.IO;
+using System.Threading;
+using bounty1;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace bounty1.Tests
+{
+    /// <summary>
+    /// Runs one game for the whole test run, the way Game1.Go starts it, on a thread of its own
+    /// (the window's GL context belongs to that thread). Tests step its frames and drive it with
+    /// real X input through xdotool, so the game's own InputManager reads the input.
+    /// Needs a display (xvfb-run) and xdotool.
+    /// </summary>
+    public static class GameHost
+    {
+        public const int FRAME = 33;
+        public static readonly string[] Args = { "-width", "1024", "-height", "768", "-fullscreen", "0" };
+
+        static readonly BlockingCollection<Action> work = new BlockingCollection<Action>();
+        static bool started;
+
+        static GameHost()
+        {
+            // Settings, log and crash files go to a folder of this run, not to the user's.
+            var home = Path.Combine(Path.GetTempPath(), "bounty1-tests-" + Process.GetCurrentProcess().Id);
+            Directory.CreateDirectory(home);
+            Environment.SetEnvironmentVariable("HOME", home);
+            var thread = new Thread(() => { foreach (var action in work.GetConsumingEnumerable()) action(); });
+            thread.IsBackground = true;
+            thread.Start();
+        }
+
+        public static string SettingsDirectory { get { return Run(() => StorageManager.GetSettingsDirectory()); } }
+
+        /// <summary>Runs the action on the game thread and waits for it; exceptions are rethrown.</summary>
+        public static void Run(Action action)
+        {
+            Run<object>(() => { action(); return null; });
+        }
+
+        public static T Run<T>(Func<T> func)
+        {
+            T result = default(T);
+            Exception error = null;
+            using (var done = new ManualResetEventSlim())
+            {
+                work.Add(() =>
+                {
+                    try { result = func(); }
+                    catch (Exception e) { error = e; }
+                    done.Set();
+                });
+                done.Wait();
+            }
+            if (error != null)
+                throw new Exception("On the game thread: " + error.Message, error);
+            return result;
+        }
+
+        /// <summary>Starts the game once, as Game1.Go does, and loads up to the title screen.</summary>
+        public static void Start()
+        {
+            if (started)
+                return;
+            started = true;
+            Run(() =>
+            {
+                Helpers.WriteLog("Starting game.", true);
+                Globals.Initialize();
+                Globals.optionsData = StorageManager.LoadOptions();
+                var screenManager = new ScreenManager(Args);
+                screenManager.AddScreen(new LoadScreen());
+            });
+            Xdo("mousemove 512 700");
+            FramesUntil(() => Globals.screenManager.GetTopscreenName() == "TitleScreen", 400);
+            Frames(15);
+        }
+
+        public static void Frames(int count)
+        {
+            for (var i = 0; i < count; i++)
+                Run(() => Globals.screenManager.Update(FRAME));
+        }
+
+        public static void FramesUntil(Func<bool> condition, int maxFrames)
+        {
+            for (var i = 0; i < maxFrames; i++)
+            {
+                if (Run(condition))
+                    return;
+                Frames(1);
+            }
+            Assert.True(Run(condition), "condition not reached in " + maxFrames + " frames");
+        }
+
+        public static string TopScreen { get { return Run(() => Globals.screenManager.GetTopscreenName()); } }
+
+        /// <summary>Back to a fresh title screen, as the pause screen's restart does.</summary>
+        public static void ToTitle()
+        {
+            Start();
+            Run(() =>
+            {
+                Globals.screenManager.KillAllScreens();
+                Globals.screenManager.AddScreen(new TitleScreen());
+            });
+            Frames(15);
+        }
+
+        public static void Xdo(string arguments)
+        {
+            var process = Process.Start(new ProcessStartInfo("xdotool", arguments) { UseShellExecute = false });
+            process.WaitForExit();
+        }
+
+        /// <summary>Moves the pointer there and clicks the left button, a few frames each.</summary>
+        public static void Click(int x, int y)
+        {
+            Xdo(string.Format("mousemove {0} {1}", x, y));
+            Frames(3);
+            Xdo("mousedown 1");
+            Frames(2);
+            Xdo("mouseup 1");
+            Frames(3);
+        }
+
+        /// <summary>Presses and releases a key (an X keysym name such as Escape or F11).</summary>
+        public static void Key(string keysym)
+        {
+            Xdo("keydown " + keysym);
+            Frames(2);
+            Xdo("keyup " + keysym);
+            Frames(3);
+        }
+
+        public static string Log()
+        {
+            var path = Path.Combine(SettingsDirectory, "log.txt");
+            using (var stream = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+            using (var reader = new StreamReader(stream))
+                return reader.ReadToEnd();
+        }
+    }
+}
