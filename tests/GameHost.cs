@@ -26,10 +26,6 @@ namespace bounty1.Tests
 
         static GameHost()
         {
-            // Settings, log and crash files go to a folder of this run, not to the user's.
-            var home = Path.Combine(Path.GetTempPath(), "bounty1-tests-" + Process.GetCurrentProcess().Id);
-            Directory.CreateDirectory(home);
-            Environment.SetEnvironmentVariable("HOME", home);
             var thread = new Thread(() => { foreach (var action in work.GetConsumingEnumerable()) action(); });
             thread.IsBackground = true;
             thread.Start();
