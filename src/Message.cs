@@ -7,7 +7,8 @@ namespace bounty1
     /// <summary>
     /// One phone text message. It waits inactive for its delay, then calls (the phone rings)
     /// until the player answers, and is then shown as an unread box until the player dismisses it
-    /// with a click or the Delete key.
+    /// with a click or the Delete key. One Delete press dismisses one message: the newest unread
+    /// one, since Messenger updates its list from the end.
     /// </summary>
     public class Message
     {
@@ -35,6 +36,9 @@ namespace bounty1
         private Text bodyText;
         private bool isHovering;
 
+        // Globals.worldTimer of the frame whose Delete press already dismissed a message.
+        private static float deleteKeyTime = -1;
+
         public Message(Messenger owner, string title, string text, float delaySeconds)
         {
             messageState = MessageState.inactive;
@@ -51,8 +55,18 @@ namespace bounty1
             box.OutlineThickness = 2;
         }
 
+        /// <summary>
+        /// Becoming unread is when the player hears the message (a call answered, or a text shown
+        /// at once): an associate who sent it starts waiting at their building from now (game
+        /// minutes), which Building and PhoneScreen read.
+        /// </summary>
         public void SetState(MessageState state)
         {
+            if (state == MessageState.unread && messageState != MessageState.unread && ownerAssociate != null)
+            {
+                ownerAssociate.SetWaitingTime(Globals.time);
+            }
+
             messageState = state;
         }
 
@@ -99,9 +113,15 @@ namespace bounty1
                     InputManager.MousePosY > box.Position.Y &&
                     InputManager.MousePosY < box.Position.Y + box.Size.Y;
 
-                if ((isHovering && InputManager.MouseLeftClick) || InputManager.PressKey(Keyboard.Key.Delete))
+                bool deleteKey = InputManager.PressKey(Keyboard.Key.Delete) && deleteKeyTime != Globals.worldTimer;
+                if (deleteKey)
                 {
-                    Read();
+                    deleteKeyTime = Globals.worldTimer;
+                }
+
+                if ((isHovering && InputManager.MouseLeftClick) || deleteKey)
+                {
+                    Dismiss();
                 }
             }
 
@@ -109,17 +129,11 @@ namespace bounty1
         }
 
         /// <summary>
-        /// Dismissing the message counts as reading it: an associate who sent it starts waiting
-        /// at their building from now (game minutes), and the read event fires.
+        /// Messenger removes it on its next update; the read event fires now.
         /// </summary>
-        private void Read()
+        private void Dismiss()
         {
             shouldDelete = true;
-
-            if (ownerAssociate != null)
-            {
-                ownerAssociate.SetWaitingTime(Globals.time);
-            }
 
             if (readEvent != null)
             {

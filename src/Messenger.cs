@@ -101,6 +101,7 @@ namespace bounty1
 			Vector2f originPos = new Vector2f(40, Globals.screenManager.App.Size.Y - 144 - (activeMessages * 56));
 			
 			int spaces = 0;
+			int slot = 0;
 			
 			for (int i = 0; i < messages.Count; i++)
 			{
@@ -114,8 +115,7 @@ namespace bounty1
 						spaces++;
 					}
 					
-					// This places by list index rather than by slot count, unlike OrderMessages.
-					messages[i].SetPosition(originPos + new Vector2f(0, i * 56));
+					messages[i].SetPosition(originPos + new Vector2f(0, slot++ * 56));
 				}
 			}
 			
