@@ -116,10 +116,9 @@ namespace bounty1
             }
             if (InputManager.PressKey(SFML.Window.Keyboard.Key.C))
             {
+                Globals.debugMessages.Clear();
                 messages.Clear();
                 textNumbers.Clear();
-                // Clearing the local lists makes Refresh rebuild everything from the global list
-                // again.
                 Refresh();
             }
             if (InputManager.HoldKey(SFML.Window.Keyboard.Key.Up) || InputManager.MouseWheelUp)

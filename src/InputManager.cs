@@ -302,6 +302,10 @@ namespace bounty1
 			lastKeyboardState = new bool[MAXKEYBOARDKEYS];
 			mouseButtonState = new bool[System.Enum.GetValues(typeof(mouseButtons)).Length];	// That's why it's number of mouse button.
 			lastMouseButtonState = new bool[System.Enum.GetValues(typeof(mouseButtons)).Length];
+			// A window made while a button is held (by the click that recreated it) must not read
+			// that button as a new press.
+			for (int i = 0; i < mouseButtonState.Length; ++i)
+				mouseButtonState[i] = SFML.Window.Mouse.IsButtonPressed((SFML.Window.Mouse.Button)i);
 			// Joystick arrays have one slot fewer than ControlType because the mouse has no
 			// joystick entry; index 0 here is the first joystick.
 			joyAxisStateX = new float[MAXJOYSTICKS];

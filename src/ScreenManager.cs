@@ -235,6 +235,7 @@ namespace bounty1
             if (!firstInitialization)
             {
                 Helpers.WriteLog("ScreenManager: reloading textures.");
+                app.SetTitle(Localization.Get("gametitle"));
             }
 
             //Reposition all menuItem

@@ -178,6 +178,7 @@ namespace bounty1
                 Color color = Color.Black;
                 if (i == hoverIndex) { color = new Color(255, 110, 0); }
                 else if (i == selectedIndex) { color = new Color(255, 110, 0); }
+                buttonText[i].Color = color;
                 DrawManager.Draw(buttonText[i]);
             }
             base.Draw2D(elapsedTime);

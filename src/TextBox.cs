@@ -533,6 +533,11 @@ namespace bounty1
 
             Vector2f drawPos = position + offset;
 
+            Text text = new Text(wrappedFinalString, TextManager.GetFont(fontName), (uint)fontSize);
+            text.Color = drawColor;
+            text.Position = drawPos;
+            DrawManager.Draw(text);
+
             if (drawCursor && cursorBlinkTime > 0f)
             {
             }
