@@ -72,8 +72,8 @@ namespace bounty1
         }
 
         /// <summary>
-        /// Only the first active bounty whose region matches this building's tile direction gets a
-        /// popup, pointing from the building to the bounty.
+        /// Only the first active bounty on this planet whose region matches this building's tile
+        /// direction gets a popup, pointing from the building to the bounty.
         /// </summary>
         private bool ShowBartender()
         {
@@ -81,7 +81,7 @@ namespace bounty1
             for (int i = 0; i < Globals.player.GetActiveBounties.Count; i++)
             {
                 // Requires SetOwner to have been called; with no owner planet this line throws.
-                if (ownerPlanet.GetTiles[GetTile.X, GetTile.Y].GetCardinalDir == Globals.player.GetActiveBounties[i].GetNPCBounty.GetRegion)
+                if (ownerPlanet.GetTiles[GetTile.X, GetTile.Y].GetCardinalDir == Globals.player.GetActiveBounties[i].GetNPCBounty.GetRegion && Globals.player.GetActiveBounties[i].GetNPCBounty.GetPlanet == ownerPlanet)
                 {
                     //show the arrow
                     float angle = Helpers.GetVectorAngle(position, Globals.player.GetActiveBounties[i].GetNPCBounty.GetPosition);

@@ -236,7 +236,7 @@ namespace bounty1.Tests
                 var hud = Globals.player.GetHud;
                 Assert.Equal("FUEL " + burnt, Get<Text>(hud, "fuelText").DisplayedString);
                 Assert.Equal("$200", Get<Text>(hud, "cashText").DisplayedString);
-                Assert.Equal("JAN 1, 1970", Get<Text>(hud, "dateText").DisplayedString);
+                Assert.Equal(Helpers.ParseDate(Globals.date, Globals.DEFAULTYEAR), Get<Text>(hud, "dateText").DisplayedString);
                 Assert.Equal(Helpers.ParseTime(Globals.time), Get<Text>(hud, "timeText").DisplayedString);
             });
         }
