@@ -24,16 +24,6 @@ namespace bounty1.Tests
         public void Dispose() => GameHost.ToTitle();
         const int LandX = 512, LandY = 688;
 
-        static T Get<T>(object o, string field)
-        {
-            for (var t = o.GetType(); t != null; t = t.BaseType)
-            {
-                var f = t.GetField(field, BindingFlags.NonPublic | BindingFlags.Instance);
-                if (f != null) return (T)f.GetValue(o);
-            }
-            throw new MissingFieldException(field);
-        }
-
         /// <summary>GODSPEED clicked on a fresh title screen; waits until the opening zoom is done.</summary>
         static void NewRun()
         {
@@ -49,15 +39,11 @@ namespace bounty1.Tests
         }
 
         /// <summary>The top screen (game thread).</summary>
-        static Screen Top()
-        {
-            var screens = Get<System.Collections.IList>(Globals.screenManager, "screens");
-            return (Screen)screens[screens.Count - 1];
-        }
+        static Screen Top() => GameHost.Screens().Last();
 
         /// <summary>The top screen has this name and has finished its transition in.</summary>
         static void WaitFor(string screen, int frames = 60) =>
-            GameHost.FramesUntil(() => Globals.screenManager.GetTopscreenName() == screen && Top().Transition >= 1, frames);
+            GameHost.FramesUntil(() => GameHost.TopIs(screen), frames);
 
         static void ShipTo(Vector2f position)
         {
@@ -158,8 +144,8 @@ namespace bounty1.Tests
                 Assert.Equal(8, entities.OfType<Planet>().Count());
                 Assert.Single(entities.OfType<GasStation>());
                 Assert.Single(entities.OfType<WarpGate>());
-                Assert.Single(entities.OfType<Planet>(), p => Get<bool>(p, "hasBountystation"));
-                Assert.Equal(512, Get<Vector3f[]>(Globals.universescape, "starPositions").Length);
+                Assert.Single(entities.OfType<Planet>(), p => GameHost.Field<bool>(p, "hasBountystation"));
+                Assert.Equal(512, GameHost.Field<Vector3f[]>(Globals.universescape, "starPositions").Length);
                 Assert.Equal(10, Globals.bountyjobs.Count);
                 Assert.Equal(200, Globals.player.cash);
                 Assert.Equal(300, Globals.ship.fuelAmount);
@@ -234,10 +220,10 @@ namespace bounty1.Tests
             GameHost.Run(() =>
             {
                 var hud = Globals.player.GetHud;
-                Assert.Equal("FUEL " + burnt, Get<Text>(hud, "fuelText").DisplayedString);
-                Assert.Equal("$200", Get<Text>(hud, "cashText").DisplayedString);
-                Assert.Equal(Helpers.ParseDate(Globals.date, Globals.DEFAULTYEAR), Get<Text>(hud, "dateText").DisplayedString);
-                Assert.Equal(Helpers.ParseTime(Globals.time), Get<Text>(hud, "timeText").DisplayedString);
+                Assert.Equal("FUEL " + burnt, GameHost.Field<Text>(hud, "fuelText").DisplayedString);
+                Assert.Equal("$200", GameHost.Field<Text>(hud, "cashText").DisplayedString);
+                Assert.Equal(Helpers.ParseDate(Globals.date, Globals.DEFAULTYEAR), GameHost.Field<Text>(hud, "dateText").DisplayedString);
+                Assert.Equal(Helpers.ParseTime(Globals.time), GameHost.Field<Text>(hud, "timeText").DisplayedString);
             });
         }
 
@@ -414,7 +400,7 @@ namespace bounty1.Tests
             var names = GameHost.Run(() => ship.shipDamages.Select(d => d.GetName).ToArray());
             Assert.Contains("ENGINE DAMAGE", names);
             Assert.Contains("FUEL LEAK", names);
-            Assert.Equal(names, GameHost.Run(() => Get<Text[]>(Globals.player.GetHud, "shipDmgText").Select(t => t.DisplayedString).ToArray()));
+            Assert.Equal(names, GameHost.Run(() => GameHost.Field<Text[]>(Globals.player.GetHud, "shipDmgText").Select(t => t.DisplayedString).ToArray()));
             // A leak burns fuel without thrust.
             GameHost.Frames(100);
             Assert.True(GameHost.Run(() => ship.fuelAmount) < 300);
@@ -429,7 +415,7 @@ namespace bounty1.Tests
             GameHost.Run(() =>
             {
                 Assert.Empty(ship.shipDamages);
-                Assert.Empty(Get<Text[]>(Globals.player.GetHud, "shipDmgText"));
+                Assert.Empty(GameHost.Field<Text[]>(Globals.player.GetHud, "shipDmgText"));
                 Assert.Equal(200 - 20 * engines - 20, Globals.player.cash);
             });
         }
@@ -444,7 +430,7 @@ namespace bounty1.Tests
             GameHost.Click(400, 150);
             WaitFor("SpriteViewer", 30);
             var viewer = GameHost.Run(() => Top());
-            Func<MenuButton[]> buttons = () => GameHost.Run(() => Get<MenuButton[]>(viewer, "buttons"));
+            Func<MenuButton[]> buttons = () => GameHost.Run(() => GameHost.Field<MenuButton[]>(viewer, "buttons"));
             Assert.Equal(GameHost.Run(() => DrawManager.getImagenames), buttons().Select(b => b.name));
 
             foreach (var c in "tile")
@@ -454,7 +440,7 @@ namespace bounty1.Tests
             var second = buttons()[1];
             GameHost.Xdo(string.Format("mousemove {0} {1}", second.PositionX + 5, second.PositionY + 5));
             GameHost.Frames(3);
-            Assert.Equal("w: 32  h: 32\nx: 32 y: 128", GameHost.Run(() => Get<Text>(viewer, "infoText").DisplayedString));
+            Assert.Equal("w: 32  h: 32\nx: 32 y: 128", GameHost.Run(() => GameHost.Field<Text>(viewer, "infoText").DisplayedString));
             GameHost.Key("Escape");
         }
 
@@ -503,9 +489,9 @@ namespace bounty1.Tests
                     Assert.Equal(23, DrawManager.getImagenames.Length);
                     Assert.Equal("extrasprite", DrawManager.getImagenames.Last());
                     // A quad of an unknown sprite is skipped.
-                    var before = Get<int>(DrawManager.batchManagerQuads, "vertexCounter");
+                    var before = GameHost.Field<int>(DrawManager.batchManagerQuads, "vertexCounter");
                     DrawManager.batchManagerQuads.AddQuadSquare(0, 0, 0, 32, 32, Color.White, "ghost");
-                    Assert.Equal(before, Get<int>(DrawManager.batchManagerQuads, "vertexCounter"));
+                    Assert.Equal(before, GameHost.Field<int>(DrawManager.batchManagerQuads, "vertexCounter"));
                 });
                 var log = GameHost.Log();
                 Assert.Contains("DrawManager: loaded texture sheet01 " + Path.Combine(mod, "textures", "small.png"), log);

@@ -1,7 +1,10 @@
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using System.Threading;
 using bounty1;
 using Xunit;
@@ -96,6 +99,27 @@ namespace bounty1.Tests
 
         public static string TopScreen { get { return Run(() => Globals.screenManager.GetTopscreenName()); } }
 
+        /// <summary>The screen stack (game thread).</summary>
+        public static List<Screen> Screens() { return Field<List<Screen>>(Globals.screenManager, "screens"); }
+
+        /// <summary>The top screen has this name and is done with its transition, so input reaches it (game thread).</summary>
+        public static bool TopIs(string screen)
+        {
+            return Globals.screenManager.GetTopscreenName() == screen && Screens().Last().Transition >= 1;
+        }
+
+        /// <summary>A field of any access, declared on the object's type or a base type.</summary>
+        public static T Field<T>(object owner, string name)
+        {
+            for (var type = owner.GetType(); type != null; type = type.BaseType)
+            {
+                var field = type.GetField(name, BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+                if (field != null)
+                    return (T)field.GetValue(owner);
+            }
+            throw new MissingFieldException(owner.GetType().Name, name);
+        }
+
         /// <summary>Back to a fresh title screen, as the pause screen's restart does.</summary>
         public static void ToTitle()
         {
@@ -108,10 +132,16 @@ namespace bounty1.Tests
             Frames(15);
         }
 
-        public static void Xdo(string arguments)
+        /// <summary>Runs xdotool and gives what it printed.</summary>
+        public static string Xdo(string arguments)
         {
-            var process = Process.Start(new ProcessStartInfo("xdotool", arguments) { UseShellExecute = false });
-            process.WaitForExit();
+            var info = new ProcessStartInfo("xdotool", arguments) { UseShellExecute = false, RedirectStandardOutput = true };
+            using (var process = Process.Start(info))
+            {
+                var text = process.StandardOutput.ReadToEnd();
+                process.WaitForExit();
+                return text;
+            }
         }
 
         /// <summary>Moves the pointer there and clicks the left button, a few frames each.</summary>

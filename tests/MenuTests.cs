@@ -28,24 +28,12 @@ namespace bounty1.Tests
 
         // ---- helpers ----
 
-        static object Get(object o, string name)
-        {
-            for (var t = o.GetType(); t != null; t = t.BaseType)
-            {
-                var f = t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-                if (f != null)
-                    return f.GetValue(o);
-            }
-            throw new MissingFieldException(o.GetType().Name, name);
-        }
-
-        static List<Screen> Screens() { return (List<Screen>)Get(Globals.screenManager, "screens"); }
         static Screen Top { get { return Run(() => Screens().Last()); } }
 
         static MenuButton Button(object owner, string name, string field = "buttons")
-        { return Run(() => ((IEnumerable<MenuButton>)Get(owner, field)).First(b => b.name == name)); }
+        { return Run(() => ((IEnumerable<MenuButton>)Field<object>(owner, field)).First(b => b.name == name)); }
 
-        static MenuButton One(object owner, string field) { return Run(() => (MenuButton)Get(owner, field)); }
+        static MenuButton One(object owner, string field) { return Run(() => (MenuButton)Field<object>(owner, field)); }
 
         static void Press(MenuButton b)
         {
@@ -58,7 +46,7 @@ namespace bounty1.Tests
         /// <summary>Frames until the named screen is on top and fully in.</summary>
         static void UntilTop(string name)
         {
-            FramesUntil(() => Globals.screenManager.GetTopscreenName() == name && Screens().Last().Transition >= 1, 200);
+            FramesUntil(() => TopIs(name), 200);
         }
 
         static void KeyTo(string key, string screen)
@@ -82,14 +70,6 @@ namespace bounty1.Tests
         }
 
         static int Windows() { return Run(() => Globals.debugMessages.Count(m => m == "ScreenManager: setting up events.")); }
-
-        static string XdoOutput(string arguments)
-        {
-            var p = Process.Start(new ProcessStartInfo("xdotool", arguments) { UseShellExecute = false, RedirectStandardOutput = true });
-            var text = p.StandardOutput.ReadToEnd();
-            p.WaitForExit();
-            return text;
-        }
 
         /// <summary>Lands at the bar from space: the ship is put on the station, LAND is clicked.</summary>
         static void ToBar()
@@ -138,7 +118,7 @@ namespace bounty1.Tests
         {
             Title();
             Assert.Equal(new[] { GODSPEED, "NOTES", "OPTIONS", "EXIT" },
-                Run(() => ((List<MenuButton>)Get(Screens().Last(), "buttons")).Select(b => b.name).ToArray()));
+                Run(() => ((List<MenuButton>)Field<object>(Screens().Last(), "buttons")).Select(b => b.name).ToArray()));
             Press(GODSPEED);
             UntilTop("Universescape");
             Frames(20);
@@ -181,14 +161,14 @@ namespace bounty1.Tests
                 // that mode's size, still titled with the game title.
                 var first = Run(() => VideoMode.FullscreenModes[0]);
                 int windows = Windows();
-                Press(Run(() => ((List<MenuButton>)Get(options, "buttons")).First(b => b.parameter1 == 0 && b.name.Contains("x"))));
+                Press(Run(() => ((List<MenuButton>)Field<object>(options, "buttons")).First(b => b.parameter1 == 0 && b.name.Contains("x"))));
                 Frames(5);
                 Assert.Equal(windows + 1, Windows());
                 Assert.Equal((int)first.Width, Run(() => Globals.optionsData.videoWidth));
                 Assert.Equal(first.Width, Run(() => Globals.screenManager.App.Size.X));
                 Assert.Equal("OptionsScreen", TopScreen);
-                Assert.NotEmpty(XdoOutput("search --name \"^" + Run(() => Localization.Get("gametitle")) + "$\"").Trim());
-                Assert.Empty(XdoOutput("search --name \"Teltavel Engine\"").Trim());
+                Assert.NotEmpty(Xdo("search --name \"^" + Run(() => Localization.Get("gametitle")) + "$\"").Trim());
+                Assert.Empty(Xdo("search --name \"Teltavel Engine\"").Trim());
 
                 // TOGGLE FULLSCREEN flips the setting once per click, each time in a new window.
                 bool full = Run(() => Globals.optionsData.fullscreen);
@@ -231,7 +211,7 @@ namespace bounty1.Tests
         {
             NewRun();
             KeyTo("Escape", "PauseScreen");
-            Press(((MenuButton[])Run(() => Get(Screens().Last(), "buttons")))[0]);
+            Press(((MenuButton[])Run(() => Field<object>(Screens().Last(), "buttons")))[0]);
             UntilTop("Universescape");
             KeyTo("Escape", "PauseScreen");
             KeyTo("Escape", "Universescape");
@@ -249,8 +229,8 @@ namespace bounty1.Tests
             UntilTop("Popup");
             var popup = Top;
             Assert.Equal(1, Run(() => Globals.buddies.Count));
-            Assert.Contains(Run(() => Globals.buddies[0].GetName), Run(() => (string)Get(popup, "displayString")));
-            var ok = Run(() => ((MenuButton[])Get(popup, "buttons"))[0]);
+            Assert.Contains(Run(() => Globals.buddies[0].GetName), Run(() => (string)Field<object>(popup, "displayString")));
+            var ok = Run(() => ((MenuButton[])Field<object>(popup, "buttons"))[0]);
             var before = Run(() => new[] { ok.PositionX, ok.PositionY });
 
             // Drag by the body of the box (above the OK button).
@@ -332,7 +312,7 @@ namespace bounty1.Tests
             var job = Run(() => Globals.bountyjobs[0]);
             Click(600, 200); // the first card, laid out at (90, 110), 1024x200
             Assert.Equal(new[] { job }, Run(() => Globals.player.GetActiveBounties.ToArray()));
-            Assert.True(Run(() => (bool)Get(job, "active")));
+            Assert.True(Run(() => (bool)Field<object>(job, "active")));
             Press("EXIT");
             UntilTop("Planetscape");
         }
@@ -351,10 +331,10 @@ namespace bounty1.Tests
             });
             UntilTop("Popup");
             var popup = Top;
-            Assert.Equal("BOUNTY CLAIMED", Run(() => (string)Get(popup, "displayTitle")));
+            Assert.Equal("BOUNTY CLAIMED", Run(() => (string)Field<object>(popup, "displayTitle")));
             int bounty = Run(() => job.GetBounty);
             Assert.Equal(200, Run(() => Globals.player.cash)); // paid on OK, not before
-            Press(Run(() => ((MenuButton[])Get(popup, "buttons"))[0]));
+            Press(Run(() => ((MenuButton[])Field<object>(popup, "buttons"))[0]));
             UntilTop("BountyScreen");
             Assert.Equal(200 + bounty, Run(() => Globals.player.cash));
             Assert.Empty(Run(() => Globals.player.GetActiveBounties.ToArray()));
@@ -383,7 +363,7 @@ namespace bounty1.Tests
             NewRun();
             KeyTo("grave", "DebugConsole");
             var console = Top;
-            Func<List<Text>> lines = () => (List<Text>)Get(console, "messages");
+            Func<List<Text>> lines = () => (List<Text>)Field<object>(console, "messages");
             Run(() => Helpers.WriteLog("menus: a line for the console"));
             Frames(2);
             Assert.Equal(Run(() => Globals.debugMessages.Count), Run(() => lines().Count));
@@ -417,7 +397,7 @@ namespace bounty1.Tests
             KeyTo("F11", "DebugMenu");
             KeyTo("2", "SoundViewer");
             var viewer = Top;
-            Func<string[]> names = () => Run(() => ((MenuButton[])Get(viewer, "buttons")).Select(b => b.name).ToArray());
+            Func<string[]> names = () => Run(() => ((MenuButton[])Field<object>(viewer, "buttons")).Select(b => b.name).ToArray());
             var all = Run(() => AudioManager.soundcues.Select(c => c.CueName).OrderBy(n => n, StringComparer.CurrentCulture).ToArray());
             Assert.Equal(all, names());
 
@@ -429,12 +409,12 @@ namespace bounty1.Tests
             var voices = (Sound[])typeof(AudioManager).GetField("soundArray", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
             Run(() => { foreach (var v in voices) v.Stop(); });
             Xdo("keydown Down"); Frames(1);
-            Assert.Equal(0, Run(() => (int)Get(viewer, "selectedIndex")));
+            Assert.Equal(0, Run(() => (int)Field<object>(viewer, "selectedIndex")));
             Assert.Contains(SoundStatus.Playing, Run(() => voices.Select(v => v.Status).ToArray()));
             Xdo("keyup Down"); Frames(2);
-            var last = Run(() => ((MenuButton[])Get(viewer, "buttons")).Last());
+            var last = Run(() => ((MenuButton[])Field<object>(viewer, "buttons")).Last());
             Press(last);
-            Assert.Equal(names().Length - 1, Run(() => (int)Get(viewer, "selectedIndex")));
+            Assert.Equal(names().Length - 1, Run(() => (int)Field<object>(viewer, "selectedIndex")));
         }
 
         [Fact]
@@ -445,10 +425,10 @@ namespace bounty1.Tests
             KeyTo("4", "JoystickViewer");
             var viewer = Top;
             Frames(2);
-            var heads = Run(() => ((Text[])Get(viewer, "texts")).Select(t => t.DisplayedString + "@" + t.Position.X).ToArray());
+            var heads = Run(() => ((Text[])Field<object>(viewer, "texts")).Select(t => t.DisplayedString + "@" + t.Position.X).ToArray());
             Assert.Equal(Enumerable.Range(0, 8).Select(i => "JOY " + i + "@" + (50 + 150 * i)).ToArray(), heads);
-            Assert.Equal(8, Run(() => ((Text[])Get(viewer, "textsStatus")).Count(t => t.DisplayedString == "DISCONNECTED")));
-            Assert.Equal(8, Run(() => ((Text[])Get(viewer, "textButton")).Count(t => t.DisplayedString.Split('\n').Length == 17)));
+            Assert.Equal(8, Run(() => ((Text[])Field<object>(viewer, "textsStatus")).Count(t => t.DisplayedString == "DISCONNECTED")));
+            Assert.Equal(8, Run(() => ((Text[])Field<object>(viewer, "textButton")).Count(t => t.DisplayedString.Split('\n').Length == 17)));
         }
 
         // ---- MenuButton rules ----
@@ -574,10 +554,10 @@ namespace bounty1.Tests
                 try { Directory.Delete(home, true); } catch (IOException) { }
                 // Without a window manager the focus does not come back to the shared game by itself.
                 Xdo("mousemove 512 700");
-                foreach (var id in XdoOutput("search --name \"^" + Run(() => Localization.Get("gametitle")) + "$\"").Split('\n'))
+                foreach (var id in Xdo("search --name \"^" + Run(() => Localization.Get("gametitle")) + "$\"").Split('\n'))
                     if (id.Trim().Length > 0)
                         Xdo("windowfocus " + id.Trim());
-                FramesUntil(() => (bool)Get(Globals.screenManager, "focused"), 30);
+                FramesUntil(() => (bool)Field<object>(Globals.screenManager, "focused"), 30);
             }
         }
 

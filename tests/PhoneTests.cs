@@ -24,32 +24,19 @@ namespace bounty1.Tests
         // The stack of unread messages: the newest at the bottom, each 56 pixels above the next.
         const int STACK_BOTTOM = 768 - 144, STACK_X = 60;
 
-        static T F<T>(object owner, string name)
-        {
-            for (var type = owner.GetType(); type != null; type = type.BaseType)
-            {
-                var field = type.GetField(name, BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-                if (field != null)
-                    return (T)field.GetValue(owner);
-            }
-            throw new MissingFieldException(owner.GetType().Name, name);
-        }
+        static Screen TopScreen() { return GameHost.Screens().Last(); }
 
-        static Screen TopScreen() { return F<List<Screen>>(Globals.screenManager, "screens").Last(); }
 
-        /// <summary>The top screen, done with its transition (input reaches it only then).</summary>
-        static bool Top(string screen) { return Globals.screenManager.GetTopscreenName() == screen && TopScreen().Transition >= 1; }
-
-        static List<Message> Msgs() { return F<List<Message>>(Globals.player.GetMessenger, "messages"); }
+        static List<Message> Msgs() { return GameHost.Field<List<Message>>(Globals.player.GetMessenger, "messages"); }
 
         /// <summary>Every message as "state|title|text|top of its box".</summary>
         static string[] Messages()
         {
-            return GameHost.Run(() => Msgs().Select(m => string.Join("|", m.GetMessageState, F<Text>(m, "titleText").DisplayedString,
-                F<Text>(m, "bodyText").DisplayedString, F<RectangleShape>(m, "box").Position.Y)).ToArray());
+            return GameHost.Run(() => Msgs().Select(m => string.Join("|", m.GetMessageState, GameHost.Field<Text>(m, "titleText").DisplayedString,
+                GameHost.Field<Text>(m, "bodyText").DisplayedString, GameHost.Field<RectangleShape>(m, "box").Position.Y)).ToArray());
         }
 
-        static bool Ringing() { return GameHost.Run(() => F<bool>(Globals.player.GetHud, "ringing")); }
+        static bool Ringing() { return GameHost.Run(() => GameHost.Field<bool>(Globals.player.GetHud, "ringing")); }
 
         static int Cash() { return GameHost.Run(() => Globals.player.cash); }
 
@@ -57,9 +44,9 @@ namespace bounty1.Tests
         static void NewRun()
         {
             GameHost.ToTitle();
-            GameHost.FramesUntil(() => Top("TitleScreen"), 30);
+            GameHost.FramesUntil(() => GameHost.TopIs("TitleScreen"), 30);
             GameHost.Click(MIDX, 568);
-            GameHost.FramesUntil(() => Top("Universescape"), 60);
+            GameHost.FramesUntil(() => GameHost.TopIs("Universescape"), 60);
             GameHost.Run(() => Globals.time = 600);
         }
 
@@ -75,7 +62,7 @@ namespace bounty1.Tests
             GameHost.Run(() => { Globals.ship.SetPositionAbsolute(place.GetPosition); Globals.ship.SetVelocity(new Vector2f(0, 0)); });
             GameHost.Frames(3);
             GameHost.Click(MIDX, SPACE_LAND_Y);
-            GameHost.FramesUntil(() => Top(screen), 30);
+            GameHost.FramesUntil(() => GameHost.TopIs(screen), 30);
         }
 
         /// <summary>Hovers the ship to the nearest floor tile and presses the planet's LAND.</summary>
@@ -96,7 +83,7 @@ namespace bounty1.Tests
         static void Phone(params int[] buttons)
         {
             GameHost.Click(PHONE_X, PHONE_Y);
-            GameHost.FramesUntil(() => Top("PhoneScreen"), 30);
+            GameHost.FramesUntil(() => GameHost.TopIs("PhoneScreen"), 30);
             foreach (var y in buttons)
             {
                 GameHost.Click(PX, y);
@@ -104,7 +91,7 @@ namespace bounty1.Tests
             }
         }
 
-        static string PhoneText() { return GameHost.Run(() => F<Text>(TopScreen(), "infotext").DisplayedString); }
+        static string PhoneText() { return GameHost.Run(() => GameHost.Field<Text>(TopScreen(), "infotext").DisplayedString); }
 
         /// <summary>A click above the phone closes it.</summary>
         static void ClosePhone()
@@ -157,14 +144,14 @@ namespace bounty1.Tests
             var job = Sign();
             var elsewhere = GameHost.Run(() => Globals.bountyjobs.Skip(1).Select(j => { j.SetActive(); Globals.player.AddBountyjob(j); return j; })
                 .First(j => j.GetNPCBounty.GetPlanet != job.GetNPCBounty.GetPlanet));
-            Func<BountyJob, SoundStatus> ring = j => GameHost.Run(() => F<Sound>(j.GetNPCBounty, "ringtone").Status);
+            Func<BountyJob, SoundStatus> ring = j => GameHost.Run(() => GameHost.Field<Sound>(j.GetNPCBounty, "ringtone").Status);
 
             // Out in space the blast does nothing and costs nothing.
             Phone(BURNER);
             Assert.StartsWith("BURNER BLAST", PhoneText());
             GameHost.Click(PX, ACTIVATE);
             Assert.Equal(200, Cash());
-            Assert.True(GameHost.Run(() => Top("PhoneScreen")));
+            Assert.True(GameHost.Run(() => GameHost.TopIs("PhoneScreen")));
             ClosePhone();
 
             LandOn(GameHost.Run(() => job.GetNPCBounty.GetPlanet), "Planetscape");
@@ -264,7 +251,7 @@ namespace bounty1.Tests
                 job.GetNPCBounty.SetDiscovered();
             });
             GameHost.Frames(2);
-            Assert.Equal("BOUNTY SPOTTED", GameHost.Run(() => F<Text>(Globals.player.GetHud, "infoText").DisplayedString));
+            Assert.Equal("BOUNTY SPOTTED", GameHost.Run(() => GameHost.Field<Text>(Globals.player.GetHud, "infoText").DisplayedString));
             Assert.Equal("unread|BOUNTY STATION|To get backup assistance, open your phone and call a CONTACT.|" + STACK_BOTTOM, Messages().Last());
         }
 
@@ -338,17 +325,17 @@ namespace bounty1.Tests
             NewRun();
             LandOn(GameHost.Run(() => Globals.universescape.GetEntities.OfType<GasStation>().Single()), "SpaceStation");
             GameHost.Frames(2);
-            Func<bool> hunter = () => GameHost.Run(() => F<bool>(TopScreen(), "HunterInBar"));
+            Func<bool> hunter = () => GameHost.Run(() => GameHost.Field<bool>(TopScreen(), "HunterInBar"));
             Assert.True(hunter());
 
             GameHost.Click(260, 500);
-            GameHost.FramesUntil(() => Top("Popup"), 30);
+            GameHost.FramesUntil(() => GameHost.TopIs("Popup"), 30);
             var buddy = GameHost.Run(() => Globals.buddies.Single());
             Assert.Equal(190, Cash());
-            Assert.Equal("NEW CONTACT", GameHost.Run(() => F<Text>(TopScreen(), "stringTitle").DisplayedString));
-            Assert.Contains("Bounty hunter \"" + buddy.GetName + "\"", GameHost.Run(() => F<Text>(TopScreen(), "stringText").DisplayedString));
+            Assert.Equal("NEW CONTACT", GameHost.Run(() => GameHost.Field<Text>(TopScreen(), "stringTitle").DisplayedString));
+            Assert.Contains("Bounty hunter \"" + buddy.GetName + "\"", GameHost.Run(() => GameHost.Field<Text>(TopScreen(), "stringText").DisplayedString));
             GameHost.Key("Return");
-            GameHost.FramesUntil(() => Top("SpaceStation"), 30);
+            GameHost.FramesUntil(() => GameHost.TopIs("SpaceStation"), 30);
 
             // The next hunter comes only after another bounty is done.
             Assert.False(hunter());
@@ -365,7 +352,7 @@ namespace bounty1.Tests
             GameHost.Click(260, 500);
             GameHost.Frames(3);
             Assert.Equal(4, GameHost.Run(() => Globals.buddies.Count));
-            Assert.True(GameHost.Run(() => Top("SpaceStation")));
+            Assert.True(GameHost.Run(() => GameHost.TopIs("SpaceStation")));
         }
 
         [Fact]
@@ -422,7 +409,7 @@ namespace bounty1.Tests
             GameHost.Run(() => job.GetNPCBounty.TakeDamage());
             Assert.True(GameHost.Run(() => job.GetNPCBounty.ShouldSpawnBountyShip));
             GameHost.Click(BLASTOFF_X, SHIP_Y);
-            GameHost.FramesUntil(() => Top("Universescape"), 40);
+            GameHost.FramesUntil(() => GameHost.TopIs("Universescape"), 40);
             var baddie = GameHost.Run(() => Globals.universescape.GetEntities.OfType<NPC_Ship_Baddie>().Single());
             Assert.Same(buddy, baddie.ownerNPCBuddy);
             Assert.Single(GameHost.Run(() => Globals.universescape.GetEntities.OfType<NPC_Ship_Buddy>().ToArray()));

@@ -22,25 +22,11 @@ namespace bounty1.Tests
         // APPREHEND, CARRY BOUNTY on a planet.
         const int MIDX = 512, SPACE_LAND_Y = 688, SHIP_Y = 728, BLASTOFF_X = 854, ENTER_Y = 692, APPREHEND_Y = 153, CARRY_Y = 256;
 
-        static T Field<T>(object owner, string name)
-        {
-            for (var type = owner.GetType(); type != null; type = type.BaseType)
-            {
-                var field = type.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-                if (field != null)
-                    return (T)field.GetValue(owner);
-            }
-            throw new MissingFieldException(owner.GetType().Name, name);
-        }
-
-        static string HudText(string field) => GameHost.Run(() => Field<Text>(Globals.player.GetHud, field).DisplayedString);
+        static string HudText(string field) => GameHost.Run(() => GameHost.Field<Text>(Globals.player.GetHud, field).DisplayedString);
 
         static string Messages() => GameHost.Run(() => string.Join("\n",
-            Field<List<Message>>(Globals.player.GetMessenger, "messages").Select(m => Field<Text>(m, "bodyText").DisplayedString)));
+            GameHost.Field<List<Message>>(Globals.player.GetMessenger, "messages").Select(m => GameHost.Field<Text>(m, "bodyText").DisplayedString)));
 
-        /// <summary>The top screen, done with its transition (input reaches it only then).</summary>
-        static bool Top(string screen) => Globals.screenManager.GetTopscreenName() == screen
-            && Field<List<Screen>>(Globals.screenManager, "screens").Last().Transition >= 1;
 
         static Planet Here => Globals.planetscape.GetPlanet;
 
@@ -51,9 +37,9 @@ namespace bounty1.Tests
         static void NewRun()
         {
             GameHost.ToTitle();
-            GameHost.FramesUntil(() => Top("TitleScreen"), 30);
+            GameHost.FramesUntil(() => GameHost.TopIs("TitleScreen"), 30);
             GameHost.Click(MIDX, 568); // GODSPEED SPACE BOUNTY HUNTER
-            GameHost.FramesUntil(() => Top("Universescape"), 60);
+            GameHost.FramesUntil(() => GameHost.TopIs("Universescape"), 60);
         }
 
         /// <summary>Flies the ship over the planet (teleport) and presses LAND in space.</summary>
@@ -62,7 +48,7 @@ namespace bounty1.Tests
             GameHost.Run(() => { Globals.ship.SetPositionAbsolute(planet.GetPosition); Globals.ship.SetVelocity(new Vector2f(0, 0)); });
             GameHost.Frames(3);
             GameHost.Click(MIDX, SPACE_LAND_Y);
-            GameHost.FramesUntil(() => Top("Planetscape") && Here == planet, 30);
+            GameHost.FramesUntil(() => GameHost.TopIs("Planetscape") && Here == planet, 30);
         }
 
         /// <summary>Hovers the ship to the nearest floor tile and presses the planet's LAND.</summary>
@@ -90,7 +76,7 @@ namespace bounty1.Tests
                 Assert.True(GameHost.Run(() => Globals.player.BindMaster == Globals.ship), "BOARD SHIP did not board");
             }
             GameHost.Click(BLASTOFF_X, SHIP_Y);
-            GameHost.FramesUntil(() => Top("Universescape"), 40);
+            GameHost.FramesUntil(() => GameHost.TopIs("Universescape"), 40);
         }
 
         /// <summary>Stands at the door (any other door moved out of reach, so only its ENTER shows) and presses ENTER.</summary>
@@ -114,16 +100,16 @@ namespace bounty1.Tests
             LandOn(Planets()[0]);
             Touchdown();
             Enter(GameHost.Run(() => Here.GetEntities.OfType<BountyStation>().Single()));
-            GameHost.FramesUntil(() => Top("BountyScreen"), 30);
+            GameHost.FramesUntil(() => GameHost.TopIs("BountyScreen"), 30);
             GameHost.Click(600, 200);
             var job = GameHost.Run(() => Globals.player.GetActiveBounties.Single());
             GameHost.Click(904, SHIP_Y);
-            GameHost.FramesUntil(() => Top("Planetscape"), 30);
+            GameHost.FramesUntil(() => GameHost.TopIs("Planetscape"), 30);
             BlastOff();
             return job;
         }
 
-        static SoundStatus Ambience(Planet planet) => GameHost.Run(() => Field<Sound>(planet, "audioLoop").Status);
+        static SoundStatus Ambience(Planet planet) => GameHost.Run(() => GameHost.Field<Sound>(planet, "audioLoop").Status);
 
         // ---------------------------------------------------------------- jobs
 
@@ -168,7 +154,7 @@ namespace bounty1.Tests
                     Assert.InRange(buildings.Count, 1, 24);
                     Assert.Equal(buildings.Count, buildings.Select(b => b.GetName).Distinct().Count());
                     Assert.All(buildings, b => Assert.True(b.GetOwnerPlanet == p && tiles[b.GetTile.X, b.GetTile.Y].Passable));
-                    Assert.Equal(SoundStatus.Playing, Field<Sound>(p, "audioLoop").Status);
+                    Assert.Equal(SoundStatus.Playing, GameHost.Field<Sound>(p, "audioLoop").Status);
                 }
             });
         }
@@ -284,9 +270,9 @@ namespace bounty1.Tests
             GameHost.Run(() =>
             {
                 Assert.True(bounty.IsInShip, "the bounty never reached a ship");
-                var target = Field<ParkedShip>(bounty, "targetShip");
+                var target = GameHost.Field<ParkedShip>(bounty, "targetShip");
                 Assert.True(Helpers.GetDistance2D(target.GetPosition, bounty.GetPosition) <= 32);
-                Assert.NotEqual("idle", Field<object>(target, "parkedShipState").ToString());
+                Assert.NotEqual("idle", GameHost.Field<object>(target, "parkedShipState").ToString());
             });
             Assert.Contains(job.GetName + " (", Messages());
             Assert.Contains("hijacked a ship", Messages());
@@ -332,15 +318,15 @@ namespace bounty1.Tests
                 meet();
             Enter(pick(false));
             Assert.Equal("NOTHING HERE", HudText("infoText"));
-            Assert.True(GameHost.Run(() => Top("Planetscape")));
+            Assert.True(GameHost.Run(() => GameHost.TopIs("Planetscape")));
             var inn = pick(true);
             Enter(inn);
-            GameHost.FramesUntil(() => Top("BartenderPopup"), 30);
+            GameHost.FramesUntil(() => GameHost.TopIs("BartenderPopup"), 30);
             var miss = GameHost.Run(() => Helpers.RadianToDegree(-Helpers.GetVectorAngle(inn.GetPosition, bounty.GetPosition))
-                - Field<float>(Field<List<Screen>>(Globals.screenManager, "screens").Last(), "arrowAngle"));
+                - GameHost.Field<float>(GameHost.Field<List<Screen>>(Globals.screenManager, "screens").Last(), "arrowAngle"));
             Assert.InRange((miss + 540) % 360 - 180, -5, 5); // the arrow points at the bounty (which walks on meanwhile)
             GameHost.Key("Return");
-            GameHost.FramesUntil(() => Top("Planetscape"), 30);
+            GameHost.FramesUntil(() => GameHost.TopIs("Planetscape"), 30);
         }
 
         [Fact]
@@ -367,7 +353,7 @@ namespace bounty1.Tests
             int full = follow();
             GameHost.Frames(2);
             Assert.Equal("BOUNTY SPOTTED", HudText("infoText"));
-            Assert.True(GameHost.Run(() => bounty.IsDiscovered && Field<MenuButton>(Globals.player, "combatButton").active));
+            Assert.True(GameHost.Run(() => bounty.IsDiscovered && GameHost.Field<MenuButton>(Globals.player, "combatButton").active));
             GameHost.Click(MIDX, APPREHEND_Y);
             Assert.True(GameHost.Run(() => Globals.player.GetCombatMode));
             for (int i = 0; i < 60 && follow() == full; i++)
@@ -379,7 +365,7 @@ namespace bounty1.Tests
                 GameHost.Frames(1);
             Assert.Equal(0, follow());
             GameHost.Frames(2);
-            Assert.True(GameHost.Run(() => Field<MenuButton>(Globals.player, "carryButton").active), "no CARRY BOUNTY");
+            Assert.True(GameHost.Run(() => GameHost.Field<MenuButton>(Globals.player, "carryButton").active), "no CARRY BOUNTY");
             GameHost.Click(MIDX, CARRY_Y);
             Assert.True(GameHost.Run(() => job.GetReadyToBeClaimed));
             GameHost.Frames(2);
@@ -420,7 +406,7 @@ namespace bounty1.Tests
             GameHost.Run(() =>
             {
                 var player = Globals.player;
-                Func<string> hud = () => Field<Text>(player.GetHud, "healthStateText").DisplayedString;
+                Func<string> hud = () => GameHost.Field<Text>(player.GetHud, "healthStateText").DisplayedString;
                 var stages = new List<Player.HealthState>();
                 for (int i = 0; i < 7; i++)
                 {

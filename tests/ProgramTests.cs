@@ -112,32 +112,21 @@ namespace bounty1.Tests
             }
         }
 
-        static string Xdotool(string arguments)
-        {
-            var info = new ProcessStartInfo("xdotool", arguments) { UseShellExecute = false, RedirectStandardOutput = true };
-            using (var process = Process.Start(info))
-            {
-                var text = process.StandardOutput.ReadToEnd();
-                process.WaitForExit();
-                return text;
-            }
-        }
-
         static string[] Windows(string by, string pattern)
         {
-            return Xdotool(string.Format("search {0} \"{1}\"", by, pattern))
+            return GameHost.Xdo(string.Format("search {0} \"{1}\"", by, pattern))
                 .Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
         }
 
         /// <summary>X, Y, WIDTH, HEIGHT of a window, as xdotool reports them.</summary>
         static int[] Geometry(string window)
         {
-            var lines = Xdotool("getwindowgeometry --shell " + window).Split('\n');
+            var lines = GameHost.Xdo("getwindowgeometry --shell " + window).Split('\n');
             return new[] { "X=", "Y=", "WIDTH=", "HEIGHT=" }
                 .Select(key => int.Parse(lines.First(l => l.StartsWith(key)).Substring(key.Length))).ToArray();
         }
 
-        static string WindowName(string window) { return Xdotool("getwindowname " + window).Trim(); }
+        static string WindowName(string window) { return GameHost.Xdo("getwindowname " + window).Trim(); }
 
         // ---- Job 2: command line ----
 
