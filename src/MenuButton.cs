@@ -123,10 +123,8 @@ namespace bounty1
             }
 
             Vector2f topLeft = GetTopLeft();
-            isHovering = InputManager.MousePosX > topLeft.X &&
-                InputManager.MousePosX < topLeft.X + width &&
-                InputManager.MousePosY > topLeft.Y &&
-                InputManager.MousePosY < topLeft.Y + height;
+            isHovering = Helpers.IsPointInBox((int)topLeft.X, (int)topLeft.X + width, (int)topLeft.Y, (int)topLeft.Y + height,
+                InputManager.MousePosX, InputManager.MousePosY);
 
             //Hover transition
             if (isHovering)
