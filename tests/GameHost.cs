@@ -124,12 +124,27 @@ namespace bounty1.Tests
         public static void ToTitle()
         {
             Start();
+            if (!Run(() => Field<bool>(Globals.screenManager, "focused")))
+                Refocus();
             Run(() =>
             {
                 Globals.screenManager.KillAllScreens();
                 Globals.screenManager.AddScreen(new TitleScreen());
             });
             Frames(15);
+        }
+
+        /// <summary>
+        /// Gives the X focus back to the shared game. Without a window manager it does not always
+        /// come back by itself once a child game's window has taken it and gone.
+        /// </summary>
+        public static void Refocus()
+        {
+            Xdo("mousemove 512 700");
+            foreach (var id in Xdo("search --name \"^" + Run(() => Localization.Get("gametitle")) + "$\"").Split('\n'))
+                if (id.Trim().Length > 0)
+                    Xdo("windowfocus " + id.Trim());
+            FramesUntil(() => Field<bool>(Globals.screenManager, "focused"), 30);
         }
 
         /// <summary>Runs xdotool and gives what it printed.</summary>

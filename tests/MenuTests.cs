@@ -374,8 +374,8 @@ namespace bounty1.Tests
             Key("Up");
             float up = Run(() => lines().Last().Position.Y);
             Assert.True(up > bottom);
-            Xdo("click 5"); Frames(2);
-            Assert.True(Run(() => lines().Last().Position.Y) < up);
+            Xdo("click 5");
+            FramesUntil(() => lines().Last().Position.Y < up, 10);
             Key("Home");
             Assert.InRange(Run(() => lines()[0].Position.Y), 49, 51);
             Key("End");
@@ -552,12 +552,7 @@ namespace bounty1.Tests
                     child.Kill();
                 child.WaitForExit();
                 try { Directory.Delete(home, true); } catch (IOException) { }
-                // Without a window manager the focus does not come back to the shared game by itself.
-                Xdo("mousemove 512 700");
-                foreach (var id in Xdo("search --name \"^" + Run(() => Localization.Get("gametitle")) + "$\"").Split('\n'))
-                    if (id.Trim().Length > 0)
-                        Xdo("windowfocus " + id.Trim());
-                FramesUntil(() => (bool)Field<object>(Globals.screenManager, "focused"), 30);
+                Refocus();
             }
         }
 

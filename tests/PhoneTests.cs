@@ -405,8 +405,16 @@ namespace bounty1.Tests
             Assert.Equal(1, buddy.assists);
             Assert.Equal(string.Format("calling|{0}|I'm on {1}. If the target blasts off, I'm right behind you.|0", buddy.GetName, planet.GetName), Messages().Single());
 
-            // The bounty runs for a parked ship; BLAST OFF sends its ship and the buddy's after it.
-            GameHost.Run(() => job.GetNPCBounty.TakeDamage());
+            // The bounty runs for a parked ship (one is put in its reach); BLAST OFF sends its ship and the buddy's after it.
+            GameHost.Run(() =>
+            {
+                var tile = job.GetNPCBounty.GetTile;
+                var parked = new ParkedShip();
+                parked.SetPosition(planet.GetPassableTiles.OrderBy(v => Math.Abs(v.X - tile.X) + Math.Abs(v.Y - tile.Y))
+                    .First(v => PathFinder.FindPathCost(tile.X, tile.Y, v.X, v.Y, false) > 0));
+                planet.AddEntity(parked);
+                job.GetNPCBounty.TakeDamage();
+            });
             Assert.True(GameHost.Run(() => job.GetNPCBounty.ShouldSpawnBountyShip));
             GameHost.Click(BLASTOFF_X, SHIP_Y);
             GameHost.FramesUntil(() => GameHost.TopIs("Universescape"), 40);

@@ -102,7 +102,7 @@ namespace bounty1.Tests
                     process.Kill();
                 if (process != null)
                     process.WaitForExit(5000);
-                GameHost.Xdo("mousemove 512 700");
+                GameHost.Refocus();
             }
 
             public void Dispose()
