@@ -22,6 +22,10 @@ namespace bounty1
                     // emailed.
                     string exception = "\"" + e.ToString() + "\"";
 
+                    // A fullscreen window would cover the dialog and keep its input.
+                    if (game1.screenManager != null && game1.screenManager.App != null)
+                        game1.screenManager.App.Close();
+
                     string filepath = string.Empty;
                     // Takes the first free name from crash0000 to crash16383. If all are taken,
                     // filepath keeps the last name and that file is overwritten.

@@ -501,6 +501,10 @@ namespace bounty1
 		/// </summary>
 		static bool charIsValid(char x)
 		{
+			// Keys such as BackSpace also arrive as text; their control characters are no text.
+			if (char.IsControl(x))
+				return false;
+
 			// Go through all invalidfilenamechars
 			for (int i = 0; i < System.IO.Path.GetInvalidFileNameChars().Length; ++i)
 				if (x == System.IO.Path.GetInvalidFileNameChars()[i])

@@ -404,6 +404,14 @@ namespace bounty1.Tests
             foreach (var c in "punch")
                 Key(c.ToString());
             Assert.Equal(all.Where(n => n.Contains("punch")).ToArray(), names());
+            // BackSpace empties the filter and brings the whole list back; typing narrows it again.
+            for (int i = 0; i < 5; ++i)
+                Key("BackSpace");
+            Assert.Equal("", Run(() => ((TextBox)Field<object>(viewer, "filterBox")).FinalString));
+            Assert.Equal(all, names());
+            foreach (var c in "punch")
+                Key(c.ToString());
+            Assert.Equal(all.Where(n => n.Contains("punch")).ToArray(), names());
 
             // Down selects and plays the first cue; a click plays the one clicked.
             var voices = (Sound[])typeof(AudioManager).GetField("soundArray", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
