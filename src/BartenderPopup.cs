@@ -33,6 +33,8 @@ namespace bounty1
         public override void UpdateInput(int elapsedTime)
         {
             base.UpdateInput(elapsedTime);
+            // The width constructor makes no arrow.
+            if (arrow == null) return;
 
             wiggleTimer -= elapsedTime;
             if (wiggleTimer <= 0)
@@ -53,6 +55,7 @@ namespace bounty1
 
 
             base.Draw2D(elapsedTime);
+            if (arrow == null) return;
             // Rebuilt from the window centre every frame so drag and wiggle offsets never
             // accumulate.
             arrow.Position = new Vector2f(Globals.screenManager.App.Size.X / 2, Globals.screenManager.App.Size.Y / 2);

@@ -11,15 +11,15 @@ namespace bounty1
 
         public override void Draw()
         {
-            // The stipple and width only apply while the base class draws; afterwards both are
-            // reset so later lines are drawn solid.
+            // The stipple and width only apply while the base class draws; afterwards the stipple
+            // is off and the width is the plain lines' 3 again.
             Gl.glLineWidth(2);
             Gl.glLineStipple(2, 0xAAAA);
             Gl.glEnable(Gl.GL_LINE_STIPPLE);
 
             base.Draw();
 
-            Gl.glLineWidth(1);
+            Gl.glLineWidth(3);
             Gl.glDisable(Gl.GL_LINE_STIPPLE);
         }
 

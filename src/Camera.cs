@@ -78,10 +78,9 @@ namespace bounty1
 			}
 			
 			centerPoint = new Vector2i();
-			// This takes half the extent, not the midpoint. For X from 100 to 300 it gives -100,
-			// not -200, so it is only centred when the minimum is 0.
-			centerPoint.X = (int)(((maxX - minX) / 2));
-			centerPoint.Y = (int)(((maxY - minY) / 2));
+			// The midpoint of the roads: for X from 100 to 300 it gives -200.
+			centerPoint.X = (int)(((maxX + minX) / 2));
+			centerPoint.Y = (int)(((maxY + minY) / 2));
 			centerPoint.X = -centerPoint.X;
 			centerPoint.Y = -centerPoint.Y;
 

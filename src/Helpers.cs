@@ -233,7 +233,7 @@ namespace bounty1
         public static float smoothstep(float min, float max, float input)
         {
             //clamp
-            input = Lerp(0, 1, input);
+            input = Clamp(input, min, max);
 
             float result = (input - min) / (max - min);
             return result * result * (3 - 2 * result);
@@ -678,7 +678,7 @@ namespace bounty1
         //angle from faceing of the first target's facing to a seccond target
         public static float GetDotAngle(Vector2f originPos, Vector2f originFacing, Vector2f targetPos)
         {
-            Vector2f vectorA = normalize(originPos - originFacing);
+            Vector2f vectorA = normalize(originFacing - originPos);
             Vector2f vectorB = normalize(targetPos - originPos);
 
             float dotVector = (float)Math.Acos(DotProduct(vectorA.X, vectorA.Y, vectorB.X, vectorB.Y));
@@ -758,8 +758,8 @@ namespace bounty1
             if (System.Windows.Forms.MessageBox.Show(question, cpation, MessageBoxButtons.YesNo) == System.Windows.Forms.DialogResult.Yes)
             {
                 string subject = string.Format("[{0} crash]", Localization.Get("gametitle"));
-                SendEmail(subject, bodyText, null);
-                System.Windows.Forms.MessageBox.Show("Message has been sent to TeltavelGames.example", "Message sent");
+                if (SendEmail(subject, bodyText, null))
+                    System.Windows.Forms.MessageBox.Show("Message has been sent to TeltavelGames.example", "Message sent");
             }
         }
 
@@ -986,10 +986,12 @@ namespace bounty1
                 WebRequest req = WebRequest.Create(new Uri(fileUrl));
                 req.Method = "HEAD";
 
-                WebResponse resp = req.GetResponse();
-                if (resp.ContentLength > 0)
+                using (WebResponse resp = req.GetResponse())
                 {
-                    return true;
+                    if (resp.ContentLength > 0)
+                    {
+                        return true;
+                    }
                 }
             }
             catch
@@ -1427,6 +1429,10 @@ namespace bounty1
             if (time > 12)
             {
                 time -= 12;
+            }
+            else if (time == 0)
+            {
+                time = 12;
             }
             
             return string.Format("{0}:{1} {2}", time,  System.DateTime.Now.ToString("mm"), timeofday);

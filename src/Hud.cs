@@ -398,7 +398,7 @@ namespace bounty1
 
 				imminentDeathText.DisplayedString = Globals.player.GetImminentDeathTimer;
 				imminentDeathText.Color = color;
-				imminentDeathText.CharacterSize = 20 + (uint)Helpers.Pulse(4, 4);
+				imminentDeathText.CharacterSize = (uint)(20 + Helpers.Pulse(4, 4));
 				// The origin is at the right edge and vertical center, so the text grows leftward
 				// from a fixed right edge as its size pulses.
 				imminentDeathText.Origin = new Vector2f(imminentDeathText.GetLocalBounds().Width, imminentDeathText.GetLocalBounds().Height / 2.0f);

@@ -492,9 +492,8 @@ namespace bounty1
 				}
 			}
 
-			// Overwrites rather than appends, so with several text events in one frame only the
-			// last one is kept.
-			textInput = e.Unicode;
+			// Several text events in one frame are kept in order.
+			textInput += e.Unicode;
 		}
 		/// <summary>
 		/// Less strict charisvalid() function that checks against OS's deemed illegal chars
@@ -537,10 +536,6 @@ namespace bounty1
 			// SET EXPECTATIONS FOR NEXT FRAME
 			for (int i = 0; i < lastMousePosX.Length; ++i)
 			{
-				// The delta uses positions from before this frame's poll, so MouseDelta trails the
-				// polled position by one frame.
-				mouseDelta[i].X = mousePosX[i] - lastMousePosX[i];
-				mouseDelta[i].Y = mousePosY[i] - lastMousePosY[i];
 				lastMousePosX[i] = mousePosX[i];
 				lastMousePosY[i] = mousePosY[i];
 			}
@@ -594,9 +589,8 @@ namespace bounty1
 			}
 
 			if (MouseLeftHeld) {
-				// elapsedTime is added as a whole number, so the timer is in whatever units the
-				// caller passes.
-				mouseLeftClickTimer += elapsedTime;
+				// elapsedTime is in milliseconds; the timer, like MOUSECLICKTOLERANCE, in seconds.
+				mouseLeftClickTimer += elapsedTime / 1000f;
 			}
 
 			// JOYSTICK BUTTONS UPDATE
@@ -635,6 +629,8 @@ namespace bounty1
 				{
 					MoveJoystick(i, (int)GetJoyPosition(ControlType.joystick2).X, (int)GetJoyPosition(ControlType.joystick2).Y);
 				}
+				mouseDelta[i].X = mousePosX[i] - lastMousePosX[i];
+				mouseDelta[i].Y = mousePosY[i] - lastMousePosY[i];
 			}
 		}
 		static void MoveJoystick(int controlIndex, int x, int y)

@@ -92,7 +92,9 @@ namespace bounty1
 		{
 			Helpers.WriteLog(string.Format("LocalizationManager: loading language: {0}", lang));
 			
-			// Each folder's file is loaded in turn.
+			// Each folder's file is loaded in turn into one table; a later folder's key replaces an
+			// earlier one's.
+			stringDictionary = new Dictionary<string, string>();
 			for (int i = 0; i < contentFolders.Length; i++)
 			{
 				string fullpath  = Helpers.ContentPath(new string[] { contentFolders[i], STRINGS_DIR, lang, CSV_FILE});
@@ -120,10 +122,6 @@ namespace bounty1
 				ShowGeneralError(fullpath, lang);
 				return false;
 			}
-			
-			// The table is rebuilt per file that loads, so only the last folder whose file loads
-			// keeps its strings.
-			stringDictionary = new Dictionary<string, string>();
 			
 			string[] rawlines = rawfile.Split(new string[] { "\r\n", "\n" }, StringSplitOptions.RemoveEmptyEntries);
 			
@@ -157,7 +155,7 @@ namespace bounty1
 				
 				if (stringDictionary.ContainsKey(currKey))
 				{
-					// A later duplicate key in the same file replaces the earlier one.
+					// A later duplicate key, in this file or a later folder's, replaces the earlier one.
 					stringDictionary.Remove(currKey);
 					Helpers.WriteLog(string.Format("*** LocalizationManager: removing duplicate key: {0} in file: {1}", currKey, fullpath));
 				}

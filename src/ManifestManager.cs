@@ -141,9 +141,8 @@ namespace bounty1
                 string[] keys;
                 string[] values;
 
-                // If any folder fails to parse, the method returns at once and strings stays null,
-                // even when earlier folders loaded; GetString would then fail on any key it finds.
-                if (!Helpers.GetKeyValues(file_contents, out keys, out values)) return;
+                // A folder whose file is missing or empty is skipped; the others still load.
+                if (!Helpers.GetKeyValues(file_contents, out keys, out values)) continue;
 
                 for (int i = 0, n = keys.Length; i < n; i++)
                 {

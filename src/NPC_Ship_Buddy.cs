@@ -31,8 +31,9 @@ namespace bounty1
         {
             if (targetEnt == null) return;
             // The target is cast to NPC_Ship_Baddie, so targetEnt must only ever hold a baddie;
-            // GetHostile only returns those.
-            if (((NPC_Ship_Baddie)targetEnt).GetHitPoints <= 0) return;
+            // GetHostile only returns those. A target killed by another is dropped, so
+            // UpdateMovePoint looks for a new hostile.
+            if (((NPC_Ship_Baddie)targetEnt).GetHitPoints <= 0) { targetEnt = null; return; }
 
             laserTimer -= elapsedTime;
             if (laserState == LaserState.off)

@@ -63,14 +63,13 @@ namespace bounty1
 				// save before the category gets deleted
 				string category = fileContents.Substring(0, curlyOpenBracket);
 				category = category.Trim();
-				categories.Add(category);
 
 				// delete the start of line and the '{' character
 				fileContents = fileContents.Remove(0, curlyOpenBracket + 1);
 
 				int curlyClosedBracket = fileContents.IndexOf("}", StringComparison.CurrentCultureIgnoreCase);
 				// A block without a closing bracket ends parsing. Categories read before it are
-				// still added, but that unclosed category has no name array.
+				// kept; the unclosed one is dropped.
 				if (curlyClosedBracket < 0)
 				{
 					Helpers.WriteLog("Error: content/data/names.txt has a missing end bracket.");
@@ -80,6 +79,7 @@ namespace bounty1
 
 				string nameString = fileContents.Substring(0, curlyClosedBracket);
 				string[] nameList = Helpers.CommentStrip(nameString);
+				categories.Add(category);
 				nameArrays.Add(nameList);
 
 				fileContents = fileContents.Remove(0, curlyClosedBracket + 1);

@@ -302,7 +302,7 @@ namespace bounty1
                         if (neighbor.posX == endTile.posX && neighbor.posY == endTile.posY)
                         {
                             neighbor.next = current;
-                            pathCost = current.cost;
+                            pathCost = newCost;
                             return neighbor;
                         }
 

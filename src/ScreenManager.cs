@@ -113,12 +113,16 @@ namespace bounty1
                         Globals.optionsData.videoHeight = (int) desktopMode.Height;
                         Globals.optionsData.fullscreen = true;
                     }
+                    // The fresh install's options become the settings file read below.
+                    OptionsManager.WriteConfigFile();
                 }
+
+                // The checks below are made on the options read from the file; the command line
+                // still comes last and wins.
+                Globals.optionsData = OptionsManager.ReadConfigFile();
 
                 //Default settings
                 var testMode = new VideoMode((uint)Globals.optionsData.videoWidth, (uint)Globals.optionsData.videoHeight, 32);
-                // These checks are made on the options as they stand before the config file is
-                // read.
                 if (!testMode.IsValid())
                 {
                     Helpers.WriteLog("ScreenManager: invalid resolution. Defaulting to 1024x768.");
@@ -142,10 +146,6 @@ namespace bounty1
                         }
                     }
                 }
-
-                // The file replaces the whole options object, so the changes above only last if
-                // this call keeps them; the command line still comes last and wins.
-                Globals.optionsData = OptionsManager.ReadConfigFile();
 
                 //Commandline options
                 int commandlineValue;

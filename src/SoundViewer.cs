@@ -96,7 +96,7 @@ namespace bounty1
 
         private void PlayItem(int index)
         {
-            if (index < 0) { return; }
+            if (index < 0 || index >= buttons.Length) { return; }
             string soundName = buttons[index].name;
 
             AudioManager.PlaySound(soundName);

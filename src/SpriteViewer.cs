@@ -186,14 +186,14 @@ namespace bounty1
         }
 
         /// <summary>
-        /// Scrolling moves button rectangles only; the label Text objects keep their built
-        /// positions.
+        /// Scrolling moves the button rectangles and their labels.
         /// </summary>
         private void ScrollScreen(int delta)
         {
             for (int i = 0; i < buttons.Length; i++)
             {
                 buttons[i].SetPosition(buttons[i].PositionX, buttons[i].PositionY + delta);
+                buttonText[i].Position = new Vector2f(buttons[i].PositionX, buttons[i].PositionY);
             }
         }
 
@@ -210,6 +210,7 @@ namespace bounty1
 
                 //draw the text that is named after the picture
                 Color c = (buttons[i].IsHovering) ? new Color(255, 160, 0) : Color.White;
+                buttonText[i].Color = c;
 
                 DrawManager.Draw(buttonText[i]);
             }

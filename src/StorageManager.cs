@@ -432,6 +432,7 @@ namespace bounty1
                 {
                     string text = string.Format("Failed to create save folder: {0}", path);
                     Helpers.ErrorReport(text);
+                    return false;
                 }
             }
             return true;
@@ -478,7 +479,7 @@ namespace bounty1
             string path = Path.Combine(GetSettingsDirectory(), filename);
             try
             {
-                using (Stream stream = File.Open(path, FileMode.OpenOrCreate))
+                using (Stream stream = File.Open(path, FileMode.Create))
                 {
                     BinaryFormatter binaryFormatter = new BinaryFormatter();
                     binaryFormatter.Serialize(stream, objectToSerialize);

@@ -137,11 +137,12 @@ namespace bounty1
         }
 
         /// <summary>
-        /// The caret index is not adjusted, so it can end up past the new string's length.
+        /// The caret is kept inside the new string.
         /// </summary>
         public void SetFinalString(String name)
         {
             finalString = name;
+            cursorIndex = (int)Helpers.Clamp(cursorIndex, 0, finalString.Length);
         }
 
         private bool IsNumber(string txt)
@@ -297,7 +298,7 @@ namespace bounty1
         {
             //timer for blinking the cursor
             cursorBlinkTime -= elapsedTime;
-            if (cursorBlinkTime <= 0f)
+            if (cursorBlinkTime <= -CURSORBLINKMAX)
             {
                 cursorBlinkTime = CURSORBLINKMAX;
             }

@@ -138,7 +138,8 @@ namespace bounty1
 
             //Text: title
             Vector2f position10 = topCorner + new Vector2f(width / 2, 30);
-            String myText = string.Format(menuTitle);
+            String myText = menuTitle;
+            DrawManager.Draw(TextManager.Make(myText, Fonts.Default, 22, position10, TextAlign.centerTop));
 
 
             //Menu buttons

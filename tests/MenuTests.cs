@@ -423,6 +423,12 @@ namespace bounty1.Tests
             var last = Run(() => ((MenuButton[])Field<object>(viewer, "buttons")).Last());
             Press(last);
             Assert.Equal(names().Length - 1, Run(() => (int)Field<object>(viewer, "selectedIndex")));
+
+            // A filter that matches nothing: Down has nothing to play.
+            foreach (var c in "zzz")
+                Key(c.ToString());
+            Assert.Empty(names());
+            Key("Down");
         }
 
         [Fact]

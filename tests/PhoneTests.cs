@@ -420,7 +420,16 @@ namespace bounty1.Tests
             GameHost.FramesUntil(() => GameHost.TopIs("Universescape"), 40);
             var baddie = GameHost.Run(() => Globals.universescape.GetEntities.OfType<NPC_Ship_Baddie>().Single());
             Assert.Same(buddy, baddie.ownerNPCBuddy);
-            Assert.Single(GameHost.Run(() => Globals.universescape.GetEntities.OfType<NPC_Ship_Buddy>().ToArray()));
+            var buddyShip = GameHost.Run(() => Globals.universescape.GetEntities.OfType<NPC_Ship_Buddy>().Single());
+
+            // A target that something else shot down is dropped for the next hostile.
+            GameHost.Run(() =>
+            {
+                var decoy = new NPC_Ship_Baddie(null);
+                typeof(NPC_Ship_Buddy).GetField("targetEnt", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(buddyShip, decoy);
+                decoy.TakeDamage(decoy.GetHitPoints);
+            });
+            GameHost.FramesUntil(() => GameHost.Field<BaseEntity>(buddyShip, "targetEnt") == baddie, 30);
 
             // The buddy's laser finishes it, and the buddy's thanks arrive at once.
             GameHost.Run(() => baddie.TakeDamage(baddie.GetHitPoints - 2));

@@ -490,6 +490,7 @@ namespace bounty1.Tests
                         && PathFinder.tiles[steps[i].posX, steps[i].posY].Passable);
                 Assert.Contains(steps, s => s.posX == 4 && s.posY == 5);
                 Assert.True(PathFinder.FindPathCost(1, 1, 9, 2, false) > 0);
+                Assert.Equal(100, PathFinder.FindPathCost(1, 1, 2, 1, false)); // one step costs 100
 
                 // (7,2) is floor but walled in; off the map and "already there" give no path either
                 Assert.True(PathFinder.tiles[7, 2].Passable);

@@ -189,19 +189,24 @@ namespace bounty1.Tests
             {
                 var path = Path.Combine(child.Settings, "settings.txt");
                 child.Start(Bin, "");
+                // A fresh install starts fullscreen at the desktop's size.
+                var desktop = GameHost.Xdo("getdisplaygeometry").Split().Where(s => s.Length > 0).Select(int.Parse).ToArray();
+                Assert.Equal(new[] { 0, 0 }.Concat(desktop), Geometry(child.Window()));
                 child.WaitLog("ScreenManager: setting up events.");
                 child.Stop();
                 var written = File.ReadAllText(path);
                 foreach (var field in typeof(OptionsData).GetFields())
                     Assert.Matches("(?m)^" + field.Name + " +\\S+$", written);
 
-                // The user edits the size; the next start opens its window at that size.
+                // The user edits the place and the window mode; the next start reads them, and a
+                // size larger than the desktop falls back to 1024x768.
                 File.WriteAllText(path, written.Replace("\r", "").Split('\n').Aggregate("", (all, line) =>
-                    all + (line.StartsWith("videoWidth") ? "videoWidth          900"
-                         : line.StartsWith("videoHeight") ? "videoHeight         700"
+                    all + (line.StartsWith("videoWidth") ? "videoWidth          5000"
+                         : line.StartsWith("screenPosX") ? "screenPosX          100"
+                         : line.StartsWith("screenPosY") ? "screenPosY          50"
                          : line.StartsWith("fullscreen") ? "fullscreen          False" : line) + "\n"));
                 child.Start(Bin, "");
-                Assert.Equal(new[] { 900, 700 }, Geometry(child.Window()).Skip(2).ToArray());
+                Assert.Equal(new[] { 100, 50, 1024, 768 }, Geometry(child.Window()));
                 child.WaitLog("OptionsManager: done loading settings.");
                 // The log holds this run only: its header starts the file afresh.
                 Assert.Single(System.Text.RegularExpressions.Regex.Matches(child.Log(), "Starting game\\."));
@@ -272,28 +277,29 @@ namespace bounty1.Tests
             var game = Path.Combine(Path.GetTempPath(), "expat-game-" + Guid.NewGuid().ToString("N"));
             try
             {
-                // A user's broken base/names.txt (an unclosed brace) makes GODSPEED throw.
+                // A user's typo in base/textures.txt loses the cursor sprite, and the title screen throws.
                 foreach (var dir in Directory.GetDirectories(Path.Combine(Bin, "base"), "*", SearchOption.AllDirectories))
                     Directory.CreateDirectory(dir.Replace(Bin, game));
                 foreach (var file in Directory.GetFiles(Path.Combine(Bin, "base"), "*", SearchOption.AllDirectories))
                     File.Copy(file, file.Replace(Bin, game));
+                var textures = Path.Combine(game, "base", "textures.txt");
+                File.WriteAllText(textures, File.ReadAllText(textures).Replace("cursor sheet01 384 64 16 16", "cursor sheet01 384 64 sixteen 16"));
                 File.WriteAllText(Path.Combine(game, "base", "names.txt"), "person {\nBob\n}\ncityname {\nFoo\n");
 
                 using (var child = new Child())
                 {
                     File.WriteAllText(Path.Combine(child.Settings, "crash0000.txt"), "an older report");
                     child.Start(game, "-width 1024 -height 768 -fullscreen 0 -framerate 30");
-                    child.WaitLog("AddScreen: bounty1.TitleScreen");
                     var report = Path.Combine(child.Settings, "crash0001.txt");
-                    child.WaitFor(() => { child.Click(512, 568); return File.Exists(report); }, "crash0001.txt");
+                    child.WaitFor(() => File.Exists(report), "crash0001.txt");
                     Assert.Equal("an older report", File.ReadAllText(Path.Combine(child.Settings, "crash0000.txt")));
 
                     string[] yes = null;
                     child.WaitFor(() => Windows("--name", "Catastrophic Error").Length > 0
                         && (yes = Windows("--name", "^Yes$")).Length > 0, "the crash dialog");
                     var text = File.ReadAllText(report);
-                    Assert.StartsWith("\"System.ArgumentOutOfRangeException", text);
-                    Assert.Contains("NameGenerator", text);
+                    Assert.StartsWith("\"System.NullReferenceException", text);
+                    Assert.Contains("CursorManager", text);
                     Assert.Contains("Game1.Go", text);
                     Assert.Equal("Bounty Hunter Catastrophic Error", WindowName(Windows("--name", "Catastrophic Error")[0]));
 
@@ -309,6 +315,15 @@ namespace bounty1.Tests
                     Assert.False(GameHost.Run(() => Helpers.SendEmail("[test]", "body", null)));
                     Assert.Equal(2, Directory.GetFiles(child.Settings, "crash*.txt").Length);
                 }
+
+                // Its names.txt has an unclosed brace: the closed categories are kept, the open one is dropped.
+                Assert.Equal(new[] { "Bob", "ERROR" }, GameHost.Run(() =>
+                {
+                    var cwd = Directory.GetCurrentDirectory();
+                    Directory.SetCurrentDirectory(game);
+                    try { var names = new NameGenerator(); return new[] { names.GetName("person"), names.GetName("cityname") }; }
+                    finally { Directory.SetCurrentDirectory(cwd); }
+                }));
             }
             finally
             {
@@ -343,12 +358,12 @@ namespace bounty1.Tests
                 {
                     Localization.LoadLanguage(new[] { first }, "xx");
                     var one = new[] { "gametitle", "comma", "lines", "dup", "//comment", "version" }.Select(Localization.Get).ToArray();
-                    // Each folder's file replaces the table: a later folder's file wins whole.
+                    // A later folder's key replaces an earlier folder's; the others stay.
                     Localization.LoadLanguage(new[] { first, second, Path.Combine(dir, "none") }, "xx");
                     return one.Concat(new[] { "gametitle", "comma" }.Select(Localization.Get)).ToArray();
                 });
                 Assert.Equal(new[] { "First Hunter", "a, b", "one\ntwo", "new", "ERR: //comment", "ERR: version",
-                                     "Second Hunter", "ERR: comma" }, got);
+                                     "Second Hunter", "a, b" }, got);
             }
             finally
             {
