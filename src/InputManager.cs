@@ -492,8 +492,9 @@ namespace bounty1
 				}
 			}
 
-			// Several text events in one frame are kept in order.
-			textInput += e.Unicode;
+			// Overwrites rather than appends, so with several text events in one frame only the
+			// last one is kept.
+			textInput = e.Unicode;
 		}
 		/// <summary>
 		/// Less strict charisvalid() function that checks against OS's deemed illegal chars
