@@ -16,7 +16,7 @@ namespace bounty1
         public static System.Random random;
 
         #region PATHS
-        private static System.Net.Security.RemoteCertificateValidationCallback r;
+        private static System.Net.Security.RemoteCertificateValidationCallback certificateValidationCallback;
 
         public static string ContentPath(string[] paths)
         {
@@ -116,9 +116,9 @@ namespace bounty1
 
         public static float RandFloat(float minValue, float maxValue)
         {
-            float bellSize = Lerp(minValue, maxValue, (float)random.NextDouble());
-            bellSize = (float)Math.Round(bellSize, 3, MidpointRounding.ToEven);
-            return bellSize;
+            float value = Lerp(minValue, maxValue, (float)random.NextDouble());
+            value = (float)Math.Round(value, 3, MidpointRounding.ToEven);
+            return value;
         }
 
         public static float Pulse(float amount, float pulseSpeed)
@@ -140,9 +140,9 @@ namespace bounty1
             return (float)(angle * (180.0 / Math.PI));
         }
 
-        public static float DegreeToRadian(float radian)
+        public static float DegreeToRadian(float degree)
         {
-            return (float)(Math.PI * radian / 180.0);
+            return (float)(Math.PI * degree / 180.0);
         }
 
         #endregion
@@ -173,10 +173,10 @@ namespace bounty1
 
         public static Color Lerp(Color value1, Color value2, float amount)
         {
-            byte r = (byte)Lerp((float)value1.R, (float)value2.R, amount);
-            byte g = (byte)Lerp((float)value1.G, (float)value2.G, amount);
-            byte b = (byte)Lerp((float)value1.B, (float)value2.B, amount);
-            byte a = (byte)Lerp((float)value1.A, (float)value2.A, amount);
+            byte r = (byte)Lerp(value1.R, value2.R, amount);
+            byte g = (byte)Lerp(value1.G, value2.G, amount);
+            byte b = (byte)Lerp(value1.B, value2.B, amount);
+            byte a = (byte)Lerp(value1.A, value2.A, amount);
 
             return new Color(r,g,b,a);
         }        
@@ -303,11 +303,7 @@ namespace bounty1
             Vector2f diff = targetPosition - position;
 
             //then use atan2, which will give us the angle between vector(0, 0) and the result of the difference
-            float angleX = (float)(diff.X);
-            float angleY = (float)(diff.Y);
-            float angle = (float)(Math.Atan2(angleY, angleX));
-
-            return angle;
+            return (float)Math.Atan2(diff.Y, diff.X);
         }
 
         public static float GetVectorAngle(int positionX, int positionY, int targetX, int targetY)
@@ -532,23 +528,23 @@ namespace bounty1
                 return false;
             }
 
-            int useridx;
+            int splitIndex;
             if (spaceIndex >= 0 && tabIndex >= 0)
             {
-                useridx = (int)Math.Min(spaceIndex, tabIndex);
+                splitIndex = Math.Min(spaceIndex, tabIndex);
             }
             else if (spaceIndex >= 0)
             {
-                useridx = spaceIndex;
+                splitIndex = spaceIndex;
             }
             else
             {
-                useridx = tabIndex;
+                splitIndex = tabIndex;
             }
-            value = rawLine.Remove(0, useridx);
+            value = rawLine.Remove(0, splitIndex);
             value = value.Trim();
 
-            keyName = rawLine.Substring(0, useridx);
+            keyName = rawLine.Substring(0, splitIndex);
             keyName = keyName.Trim();
             return true;
         }
@@ -681,9 +677,7 @@ namespace bounty1
             Vector2f vectorA = normalize(originFacing - originPos);
             Vector2f vectorB = normalize(targetPos - originPos);
 
-            float dotVector = (float)Math.Acos(DotProduct(vectorA.X, vectorA.Y, vectorB.X, vectorB.Y));
-
-            return dotVector;
+            return (float)Math.Acos(DotProduct(vectorA.X, vectorA.Y, vectorB.X, vectorB.Y));
         }
 
         public static float GetDotAngle(Vector2f originTile, float originFacing, Vector2f targetTile)
@@ -754,8 +748,8 @@ namespace bounty1
         public static void ErrorReport(string bodyText)
         {
             string question = string.Format("{0} has encountered a catastrophic error:\n\n{1}\n\n\nSend this error report to TeltavelGames.example?", Localization.Get("gametitle"),  bodyText);
-            string cpation = string.Format("{0} catastrophic error", Localization.Get("gametitle"));
-            if (System.Windows.Forms.MessageBox.Show(question, cpation, MessageBoxButtons.YesNo) == System.Windows.Forms.DialogResult.Yes)
+            string caption = string.Format("{0} catastrophic error", Localization.Get("gametitle"));
+            if (System.Windows.Forms.MessageBox.Show(question, caption, MessageBoxButtons.YesNo) == System.Windows.Forms.DialogResult.Yes)
             {
                 string subject = string.Format("[{0} crash]", Localization.Get("gametitle"));
                 if (SendEmail(subject, bodyText, null))
@@ -865,9 +859,9 @@ namespace bounty1
             return false;
         }
 
-        public static bool ParseCommandline(string[] args, string keyName, out string intValue)
+        public static bool ParseCommandline(string[] args, string keyName, out string stringValue)
         {
-            intValue = string.Empty;
+            stringValue = string.Empty;
             if (args == null || args.Length <= 0)
             {
                 return false;
@@ -879,7 +873,7 @@ namespace bounty1
                 {
                     if (i + 1 <= args.Length - 1)
                     {
-                        intValue = args[i + 1];
+                        stringValue = args[i + 1];
                         return true;
                     }
                 }
@@ -1682,8 +1676,7 @@ namespace bounty1
 
         public static Color GetRandomColor()
         {
-            Color randomColor = new Color((byte)RandInt(0,254), (byte)RandInt(0, 254), (byte)RandInt(0, 254), (byte)255);
-            return randomColor;
+            return new Color((byte)RandInt(0,254), (byte)RandInt(0, 254), (byte)RandInt(0, 254), 255);
         }
 
         private static bool CompareFileSizes(string fileName1, string fileName2)
@@ -1976,8 +1969,7 @@ namespace bounty1
         {
             value -= min;
             max -= min;
-            float val = (float)value / (float)max;
-            return val;
+            return (float)value / max;
         }
         public static int RoundToHundreds(int value)
         {
