@@ -24,7 +24,7 @@ namespace bounty1
         /// <summary>
         /// Tile index is pixel position / 32 truncated; (70,40) gives tile (2,1).
         /// </summary>
-        public Vector2i GetTile { get { return new Vector2i((int)(position.X / 32f), (int)(position.Y / 32f)); } }
+        public Vector2i GetTile { get { return new Vector2i((int)(position.X / Globals.TILESIZE), (int)(position.Y / Globals.TILESIZE)); } }
         public bool Hoverable { get { return hoverable; } }
 
         public BaseEntity()
@@ -38,8 +38,8 @@ namespace bounty1
         /// </summary>
         public void SetPosition(Vector2i tilePosition)
         {
-            position.X = (int)((tilePosition.X + 0.5f) * 32f);
-            position.Y = (int)((tilePosition.Y + 0.5f) * 32f);
+            position.X = (int)((tilePosition.X + 0.5f) * Globals.TILESIZE);
+            position.Y = (int)((tilePosition.Y + 0.5f) * Globals.TILESIZE);
         }
 
         public virtual void SetPositionAbsolute(Vector2f pos)

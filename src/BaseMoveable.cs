@@ -32,8 +32,7 @@ namespace bounty1
         {
             get
             {
-                Vector2i result = new Vector2i((int)(position.X / 32f), (int)(position.Y / 32f));
-                return result;
+                return new Vector2i((int)(position.X / Globals.TILESIZE), (int)(position.Y / Globals.TILESIZE));
             }
         }
 
@@ -137,7 +136,7 @@ namespace bounty1
           pathPoints.Clear();
           // Ends at a random spot in the middle 40% of the tile so several movers don't stack on
           // one pixel.
-          finalPosition = new Vector2i((int)((destTileX + Helpers.RandFloat(0.3f, 0.7f)) * 32f), (int)((destTileY + Helpers.RandFloat(0.3f, 0.7f)) * 32f));
+          finalPosition = new Vector2i((int)((destTileX + Helpers.RandFloat(0.3f, 0.7f)) * Globals.TILESIZE), (int)((destTileY + Helpers.RandFloat(0.3f, 0.7f)) * Globals.TILESIZE));
 
           //Tee up the path
           pathIndex = 0;
@@ -198,8 +197,8 @@ namespace bounty1
         {
             // Third element is unused by the callers.
             float[] result = new float[3];
-            result[0] = tileX * 32 + 16;
-            result[1] = tileY * 32 + 16;
+            result[0] = tileX * Globals.TILESIZE + 16;
+            result[1] = tileY * Globals.TILESIZE + 16;
             int mod = 3;
             result[0] += Helpers.RandInt(-mod, mod);
             result[1] += Helpers.RandInt(-mod, mod);

@@ -29,10 +29,10 @@ namespace bounty1
 				if (!PathFinder.IsValid(tile)) return;
 				if (!PathFinder.tiles[tile.X, tile.Y].Passable) return;
 				
-				int d = PathFinder.FindPathCost(GetTile.X, GetTile.Y, tile.X, tile.Y, false);
+				int pathCost = PathFinder.FindPathCost(GetTile.X, GetTile.Y, tile.X, tile.Y, false);
 				// Only a positive path cost counts as reachable. A cost of 0 or less means the NPC
 				// stays put.
-				if (d > 0)
+				if (pathCost > 0)
 				{
 					MoveToTile(tile.X, tile.Y);
 				}

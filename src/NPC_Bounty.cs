@@ -130,7 +130,7 @@ namespace bounty1
             planet = ChooseLocation(out regionDir);
             // Difficulty scale picks between 10 and 40 HP, then up to 4 is subtracted, e.g. scale
             // 0.5 gives 25, then 21..25.
-            hitpoints = (int)Helpers.Lerp(MIN_HITPOINTS, MAX_HITPOINTS, owner.GetDifficultyScale); //changed to be based off of bounty demand, for difficulty
+            hitpoints = (int)Helpers.Lerp(MIN_HITPOINTS, MAX_HITPOINTS, owner.GetDifficultyScale); //based on bounty demand, for difficulty
             hitpoints -= Helpers.RandInt(0, VAR_HITPOINTS); //slight variation to above.
             discovered = false;
             moveSpeed = 1f;
@@ -178,8 +178,7 @@ namespace bounty1
             int planetIndex = Helpers.RandInt(0, planets.Count);
             planet = (Planet)planets[planetIndex];
 
-            int region = Helpers.RandInt(0, 9);
-            _region = (Cardinal9)region;
+            _region = (Cardinal9)Helpers.RandInt(0, 9);
 
             return (Planet)planets[planetIndex];
         }
@@ -386,7 +385,7 @@ namespace bounty1
             {
                 if (targetShip != null && hitpoints > 0) //if you have a ship and there is one available, then blast off from within the planet
                 {
-                    if(Helpers.GetDistance2D(targetShip.GetPosition, GetPosition) <= 32) //arrived at ship
+                    if(Helpers.GetDistance2D(targetShip.GetPosition, GetPosition) <= Globals.TILESIZE) //arrived at ship
                     {
                         bountyMoveState = BountyMoveState.warping;
                         stateTimer = WARP_TIME;
@@ -556,8 +555,7 @@ namespace bounty1
         Vector2i GetRandomWander()
         {
             int tileIndex = Helpers.RandInt(0, planet.GetTilesRegion(regionDir).Length);
-            Vector2i target = planet.GetTilesRegion(regionDir)[tileIndex];
-            return target;
+            return planet.GetTilesRegion(regionDir)[tileIndex];
         }
         public void SetName(string _name)
         {

@@ -44,8 +44,7 @@ namespace bounty1
             shipGun = new ShipGun(this);
             shipGun.SetVolleyCount( Helpers.RandInt(3, 8) );
 
-            // Hit points are rounded down to a multiple of 5, so a roll of 73 becomes 70; the
-            // value can land below HP_MIN, since a roll of 50 to 54 gives 50.
+            // Hit points are rounded down to a multiple of 5, so a roll of 73 becomes 70.
             hitpoints = Helpers.RandInt(HP_MIN, HP_MAX);
             hitpoints -= hitpoints % 5;
         }
@@ -116,8 +115,6 @@ namespace bounty1
             //choose a direction to turn and turn that way
             if (Math.Abs(difference) > 0.2f)
             {
-                // Within 0.2 radians of the wanted heading the angle snaps to it, which stops the
-                // ship swinging back and forth across the target.
                 if (Helpers.TurnToFace(angle, result))
                     RotateLeft(elapsedTime);
                 else
@@ -125,7 +122,8 @@ namespace bounty1
             }
             else
             {
-                //directly set angle to the right difference if it is close
+                // Within 0.2 radians of the wanted heading the angle snaps to it, which stops the
+                // ship swinging back and forth across the target.
                 angle = result;
             }
 
@@ -149,7 +147,6 @@ namespace bounty1
             // the negated angle in UpdateFlightControls.
             Vector2f angledVector = new Vector2f() { Y = (float)Math.Sin(angle), X = (float)Math.Cos(angle) };
             Vector2f thrustVelocity = angledVector * (thrusting ? THRUST : 0);
-            Vector2f velocityResult = velocity + thrustVelocity;
             velocity += thrustVelocity;
 
             // Each axis is clamped on its own, so the speed along a diagonal can reach about 1.41

@@ -34,12 +34,12 @@ namespace bounty1
 
             // The gate is looked up once, at construction. If no WarpGate exists this returns null
             // and the next line throws.
-            warpgatePointer = GetWarpGatePosition();
+            warpgatePointer = FindWarpGate();
             warpGatePosition = warpgatePointer.GetPosition;
             ownerJob = job;
         }
 
-        private WarpGate GetWarpGatePosition()
+        private WarpGate FindWarpGate()
         {
             for (int i = 0; i < Globals.universescape.GetEntities.Length; i++ )
             {
@@ -68,7 +68,7 @@ namespace bounty1
                         // buddy is thanked with victory set to false.
                         markForDeletion = true;
 
-                        //turn off buddy's targeting
+                        //turn off the player ship's targeting
                         Globals.ship.ClearTarget();
 
                         AudioManager.PlaySound("warpjump");
@@ -168,7 +168,7 @@ namespace bounty1
         {
             //if other baddies are still active,
             //  don't remove NPC_Ship_Buddy's
-            int collectiveHP = 0;
+            int activeBaddieCount = 0;
             for (int i = 0; i < Globals.universescape.GetEntities.Length; i++)
             {
                 if (Globals.universescape.GetEntities[i] == this) continue;
@@ -181,13 +181,13 @@ namespace bounty1
                     {
                         if (!((NPC_Ship_Baddie)Globals.universescape.GetEntities[i]).warpDone)
                         {
-                            collectiveHP += 1;
+                            activeBaddieCount += 1;
                         }
                     }
                 }
             }
 
-            if (collectiveHP > 0) return;
+            if (activeBaddieCount > 0) return;
 
             //remove all NPC_Ship_Buddy's from the playing field
             for (int i = 0; i < Globals.universescape.GetEntities.Length; i++)

@@ -80,7 +80,7 @@ namespace bounty1
             {
                 if (Globals.universescape.GetEntities[i].GetType() == typeof(NPC_Ship_Baddie))
                 {
-                    return (BaseEntity)Globals.universescape.GetEntities[i];
+                    return Globals.universescape.GetEntities[i];
                 }
             }
 

@@ -48,7 +48,7 @@ namespace bounty1
             Vector2i start = new Vector2i(startX, startY);
             Vector2i end = new Vector2i(endX, endY);
 
-            int outCost = new int();
+            int outCost;
             return FindPath(start, end, useDiagonals, tiles, out outCost);
         }
 
@@ -61,7 +61,7 @@ namespace bounty1
             Vector2i start = new Vector2i(startX, startY);
             Vector2i end = new Vector2i(endX, endY);
 
-            int outCost = new int();
+            int outCost;
             FindPath(start, end, useDiagonals, tiles, out outCost);
 
             return outCost;
@@ -74,8 +74,8 @@ namespace bounty1
         {
             output = new Vector2i();
 
-            int tileX = (int)(posX / 32f);
-            int tileY = (int)(posY / 32f);
+            int tileX = (int)(posX / Globals.TILESIZE);
+            int tileY = (int)(posY / Globals.TILESIZE);
 
             //already unblocked
             if (tiles[tileX, tileY].Passable)

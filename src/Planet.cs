@@ -62,7 +62,7 @@ namespace bounty1
                 new Color(255, 160, 255),
                 Color.Yellow,
                 Color.White,
-                new Color(255, MINSIZE, MINSIZE),
+                new Color(255, 128, 128),
                 new Color(64, 160, 255),
                 new Color(255, 160, 0)
             };
@@ -173,8 +173,7 @@ namespace bounty1
                 {
                     if (tiles[i, j].Passable)
                     {
-                        Vector2i tmpTile = new Vector2i(i, j);
-                        passables.Add(tmpTile);
+                        passables.Add(new Vector2i(i, j));
                     }
                 }
             }            
@@ -202,17 +201,17 @@ namespace bounty1
                 if (PathFinder.IsValid(tmpTile) && tiles[tmpTile.X, tmpTile.Y].Passable)
                 {
                     Building tmpBuilding = new Building();
-                    bool matchingName = true;
+                    bool isUniqueName = true;
                     for (int j = 0; j < entities.Count; j++)
                     {
                         if (entities[j].GetType() == typeof(Building) && entities[j].GetName == tmpBuilding.GetName)
                         {
-                            matchingName = false;
+                            isUniqueName = false;
                             
                             break;
                         }                        
                     }
-                    if (matchingName) 
+                    if (isUniqueName) 
                     {
                         tmpBuilding.SetOwner(this);
                         tmpBuilding.SetPosition(tmpTile);

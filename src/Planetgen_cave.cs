@@ -1,7 +1,7 @@
 namespace bounty1
 {
 	/// <summary>
-	/// Cave map from a cellular automaton: random floor noise smoothed over 2 to 4 steps on a
+	/// Cave map from a cellular automaton: random floor noise smoothed over 2 or 3 steps on a
 	/// 128x128 grid.
 	/// </summary>
 	public class Planetgen_cave

@@ -58,8 +58,8 @@ namespace bounty1
 
             // camera position
             // ooph
-            camera.SetPosition(-(int)Globals.player.GetPosition.X, -(int)Globals.player.GetPosition.Y, (int)-(Globals.TILESIZE * 48));
-            camera.MoveTransition(-(int)Globals.player.GetPosition.X, -(int)Globals.player.GetPosition.Y, (int)-(Globals.TILESIZE * 32));
+            camera.SetPosition(-(int)Globals.player.GetPosition.X, -(int)Globals.player.GetPosition.Y, -(Globals.TILESIZE * 48));
+            camera.MoveTransition(-(int)Globals.player.GetPosition.X, -(int)Globals.player.GetPosition.Y, -(Globals.TILESIZE * 32));
 
             CheckBountyNPCs();
         }
@@ -75,10 +75,10 @@ namespace bounty1
             {
                 if (planet.GetEntities[i].GetType() == typeof(NPC_Bounty))
                 {
-                    bool isTaken = ((NPC_Bounty)planet.GetEntities[i]).GetOwnerJob.IsOnTheRun;
+                    bool onTheRun = ((NPC_Bounty)planet.GetEntities[i]).GetOwnerJob.IsOnTheRun;
 
                     // on the run? despawn.
-                    if (isTaken)
+                    if (onTheRun)
                     {
                         planet.GetEntities.RemoveAt(i);
                     }
@@ -134,7 +134,7 @@ namespace bounty1
                 shipButtons[i].active = true;
             }
 
-            camera.MoveTransition(-(int)Globals.player.GetPosition.X, -(int)Globals.player.GetPosition.Y, -(int)(Globals.TILESIZE * 32));
+            camera.MoveTransition(-(int)Globals.player.GetPosition.X, -(int)Globals.player.GetPosition.Y, -(Globals.TILESIZE * 32));
             AudioManager.PlaySound("ignition");
 
             for (int i = 0; i < 6; i++)
@@ -171,7 +171,7 @@ namespace bounty1
                 shipButtons[i].active = false;
             }
 
-            camera.MoveTransition(-(int)Globals.player.GetPosition.X, -(int)Globals.player.GetPosition.Y, -(int)(Globals.TILESIZE * 16));
+            camera.MoveTransition(-(int)Globals.player.GetPosition.X, -(int)Globals.player.GetPosition.Y, -(Globals.TILESIZE * 16));
             AudioManager.PlaySound("land");
 
             // combat check whee
@@ -282,10 +282,10 @@ namespace bounty1
             }
 
             // spawn a buddy if planet has one and got baddie spawn
-            int isBuddy = DoesPlanetHaveBuddy();
-            if (spawnSucceeds && isBuddy > 0)
+            int buddyCount = CountAndRemoveBuddies();
+            if (spawnSucceeds && buddyCount > 0)
             {
-                for (int i = 0; i < isBuddy; i++)
+                for (int i = 0; i < buddyCount; i++)
                 {
                     NPC_Ship_Buddy shipBuddy = new NPC_Ship_Buddy();
                     shipBuddy.SetPositionAbsolute(new Vector2f(
@@ -297,10 +297,10 @@ namespace bounty1
         }
 
         /// <summary>
-        /// Despite its name, this method has side effects: it closes each buddy's request and marks
-        /// it for deletion, besides counting them.
+        /// Closes each buddy's help request, marks the buddy for deletion, and returns how many
+        /// there were.
         /// </summary>
-        private int DoesPlanetHaveBuddy()
+        private int CountAndRemoveBuddies()
         {
             int found = 0;
 

@@ -124,8 +124,7 @@ namespace bounty1
         public void HealDamage(int value)
         {
             //Subtract injuries
-            int index = injuries.Count - 1;
-            injuries.RemoveAt(index);
+            injuries.RemoveAt(injuries.Count - 1);
             healthState = EvaluateHealth();
             hud.UpdateHealth(injuries.ToArray(), healthState);
             
@@ -159,8 +158,7 @@ namespace bounty1
 															1);
 			}
 
-            String injury = Globals.nameGenerator.GenerateInjuryName();
-            injuries.Add(injury);
+            injuries.Add(Globals.nameGenerator.GenerateInjuryName());
             // Health is re-evaluated before the penalty check, so the hit that moves the player
             // into deathImminent also cuts the timer.
             healthState = EvaluateHealth();
@@ -381,15 +379,15 @@ namespace bounty1
                 position.Y += SPEED * elapsedTime * direction.Y;
             }
 
-        } //updateMovement
+        } //UpdateFootMovement
 
         /// <summary>
         /// Off-board tiles count as blocking, as do impassable ones.
         /// </summary>
         private bool IsBlocking(Vector2f pos)
         {
-            int targetX = (int)(pos.X / 32f);
-            int targetY = (int)(pos.Y / 32f);
+            int targetX = (int)(pos.X / Globals.TILESIZE);
+            int targetY = (int)(pos.Y / Globals.TILESIZE);
 
             //Leaving the board?
             Vector2i tile = new Vector2i(targetX, targetY);
@@ -415,7 +413,7 @@ namespace bounty1
             combatButton.Draw();
 
             base.Draw2D(elapsedTime);
-        } //DrawUI
+        } //Draw2D
 
         public override void Draw3D(int elapsedTime) 
         {

@@ -185,11 +185,11 @@ namespace bounty1
         }
         void RotateLeft(float elapsedTime)
         {
-            angle -= TURNSPEED * (float)elapsedTime;
+            angle -= TURNSPEED * elapsedTime;
         }
         void RotateRight(float elapsedTime)
         {
-            angle += TURNSPEED * (float)elapsedTime;
+            angle += TURNSPEED * elapsedTime;
         }
         void UpdateThrust(int elapsedTime, bool thrusting)
         {
@@ -198,19 +198,18 @@ namespace bounty1
             forwardVector.X = (float)Math.Cos(angle);
             // Thrust is applied per frame, not scaled by elapsed time, so acceleration depends on
             // frame rate.
-            Vector2f velocityChange = forwardVector * (float)(thrusting ? THRUST : 0);
-            Vector2f newVelocity = velocity + velocityChange;
+            Vector2f velocityChange = forwardVector * (thrusting ? THRUST : 0);
             Vector2f frictionVector = FRICTION * velocity;
             // Without hover and with no thrust, friction is skipped and the ship keeps drifting at
             // its current velocity.
             if(!CanHover && thrusting == false)
             {
-                velocity = velocity += velocityChange;
+                velocity += velocityChange;
             }
             else
             {
 
-            velocity = velocity += velocityChange - frictionVector;
+            velocity += velocityChange - frictionVector;
             }
             // Each axis is clamped on its own, so a diagonal speed can reach about 7.07 (5 times
             // the square root of 2).
@@ -268,12 +267,12 @@ namespace bounty1
                         laserTimer = LASERTIME;
                         AudioManager.PlaySound("laser");
                         Globals.universescape.GetCamera.DoShake(LASERDELAY, 16f);
-                        int value = ((NPC_Ship)laserTarget).TakeDamage(1); // hits for one damage
+                        int hitPointsLeft = ((NPC_Ship)laserTarget).TakeDamage(1); // hits for one damage
                         if(laserTarget.GetType() == typeof(NPC_Ship_Baddie))
                             ((NPC_Ship_Baddie)laserTarget).hasBeenAttackedByPlayer = true;
                         // A return value at or below zero is taken as the target's death, so the
                         // next scan looks for a new one.
-                        if(value <= 0) // ship destroyed
+                        if(hitPointsLeft <= 0) // ship destroyed
                             laserTarget = null;
                     }
                 }
@@ -314,7 +313,7 @@ namespace bounty1
                 if(fuelAmount <= 0 || Globals.player.GetHealthState == Player.HealthState.dead)
                     isFlying = false;
                 if(CheckDamageTypes(ShipDamage.ShipDamageType.acceleration) == true)
-                    isFlying = false; // play damage does not allow flying
+                    isFlying = false; // acceleration damage does not allow flying
                 // Runs every frame, including when not flying, so drift and friction keep going.
                 UpdateThrust(elapsedTime, isFlying);
 
@@ -349,7 +348,7 @@ namespace bounty1
 
 
             }
-            else // ship wasn't controlled, so it wins the ground back to the supposed height of zero
+            else
             {
                 // Not controlled by the player, so the hover blend eases down toward the ground.
                 hoverTransition = Helpers.Transition(elapsedTime, hoverTransition, -500f);
@@ -384,10 +383,8 @@ namespace bounty1
         //====================================================================
         public override void Draw3D(int elapsedTime)
         {
-            float height = 1f;
-
             // hoverTransition 0 gives height 1 and 1 gives 450; 0.5 gives about 225.
-            height = Helpers.Lerp(1f, HOVERHEIGHT, hoverTransition);
+            float height = Helpers.Lerp(1f, HOVERHEIGHT, hoverTransition);
 
             trailManager.SetHeight((int)height);
 

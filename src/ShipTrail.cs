@@ -11,7 +11,7 @@ namespace bounty1
         float timer;
         bool shouldDelete;
 
-        public bool ShoulDelete { get { return shouldDelete; } }
+        public bool ShouldDelete { get { return shouldDelete; } }
 
         int height;
 

@@ -52,7 +52,7 @@ namespace bounty1
 		/// </summary>
 		public void Draw(int elapsedTime)
 		{
-			const int size = 32;
+			const int size = Globals.TILESIZE;
 
 			string image = "tile_default";
 			if (!passable)

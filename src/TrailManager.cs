@@ -70,7 +70,7 @@ namespace bounty1
             // Removal runs backwards so that deleting one does not skip the next.
             for (int i = trails.Count - 1; i >= 0; i--)
             {
-                if (trails[i].ShoulDelete) trails.RemoveAt(i);
+                if (trails[i].ShouldDelete) trails.RemoveAt(i);
             }
         }
 

@@ -134,9 +134,9 @@ namespace bounty1
 
             // Shows the time left in the current phase in seconds, e.g. a timer of 12345 ms shows
             // 12.3.
-            String blah = (warpTimer / 1000f).ToString("####0.0");
+            String timeLeftText = (warpTimer / 1000f).ToString("####0.0");
             
-            DrawManager.batchManagerText.AddString(blah, c, 5, position.X, position.Y, 1, TextAlign.centerCenter);
+            DrawManager.batchManagerText.AddString(timeLeftText, c, 5, position.X, position.Y, 1, TextAlign.centerCenter);
 
             base.Draw3D(elapsedTime);
         }
