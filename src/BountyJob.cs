@@ -74,7 +74,7 @@ namespace bounty1
             expirationDate = Globals.date + days; // in game days
 
             // get a normalized value for multiple purposes
-            float difficultyScale = Helpers.GetNormalizedValue(0, 4, days);
+            float difficultyScale = Helpers.GetNormalizedValue(JOBDAYS_MIN, JOBDAYS_MAX, days);
             difficultyScale = 1 - difficultyScale;
             this.difficultyScale = difficultyScale;
 
@@ -85,7 +85,7 @@ namespace bounty1
             bounty = Math.Max(bounty, PAYMENT_MIN);
 
             // set up late fee
-            latefee = (int)((float)bounty / Helpers.Lerp(5, 2, difficultyScale));
+            latefee = (int)(bounty / Helpers.Lerp(5, 2, difficultyScale));
             latefee += Helpers.RandInt(-LATEFEE_VAR, LATEFEE_VAR);
             latefee = Helpers.RoundToHundreds(latefee);
             latefee = Math.Max(latefee, LATEFEE_MIN);
@@ -108,7 +108,7 @@ namespace bounty1
             labelText.DisplayedString = "BOUNTY:\nHEIGHT:\nWEIGHT:\nAGE:\nBOUNTY EXPIRES:\nFAIL PENALTY:";
 
             infoText = new Text(string.Empty, TextManager.GetFont(Fonts.Default), 18);
-            infoText.DisplayedString = string.Format("{0} DOLLARS\n{1}\n{2}\n{3}\n{4} 11:59 PM\n{5} DOLLARS", bounty, height, weight, age, Helpers.ParseDate(expirationDate, 1970), latefee);
+            infoText.DisplayedString = string.Format("{0} DOLLARS\n{1}\n{2}\n{3}\n{4} 11:59 PM\n{5} DOLLARS", bounty, height, weight, age, Helpers.ParseDate(expirationDate, Globals.DEFAULTYEAR), latefee);
 
             wantedText = new Text("WANTED ALIVE", TextManager.GetFont(Fonts.Default), 26);
             wantedText.Rotation = -90;
@@ -116,11 +116,11 @@ namespace bounty1
 
 
             // create associates
-            int rand = Helpers.RandInt(1, 4);
-            rand = Math.Max(rand, 1);
+            int associateCount = Helpers.RandInt(1, 4);
+            associateCount = Math.Max(associateCount, 1);
 
-            associates = new Associate[rand];
-            for (int i = 0; i < rand; i++)
+            associates = new Associate[associateCount];
+            for (int i = 0; i < associateCount; i++)
             {
                 associates[i] = new Associate(this); // constructs the associate automatically at random
             }

@@ -91,10 +91,9 @@ namespace bounty1
 
 		private void OnClickBountyClaimed(object sender, EventArgs e)
 		{
-			Popup player = (Popup)sender;
-			int incomings = player.parameter0;
+			Popup popup = (Popup)sender;
 
-			Globals.player.cash += incomings;
+			Globals.player.cash += popup.parameter0;
 			AudioManager.PlaySound("cashregister");
 		}
 
@@ -132,20 +131,20 @@ namespace bounty1
 			// Only the first hovered job is taken.
 			if (InputManager.MouseLeftClick && !buttons[0].IsHovering && !Globals.player.GetMessenger.isHovering)
 			{
-				int set = -1;
+				int hoveredIndex = -1;
 				for (int i = 0; i < Globals.bountyjobs.Count; i++)
 				{
 					if (Globals.bountyjobs[i].GetHover)
 					{
-						set = i;
+						hoveredIndex = i;
 						break;
 					}
 				}
 
-				if (set >= 0)
+				if (hoveredIndex >= 0)
 				{
-					Globals.bountyjobs[set].SetActive();
-					Globals.player.AddBountyjob(Globals.bountyjobs[set]);
+					Globals.bountyjobs[hoveredIndex].SetActive();
+					Globals.player.AddBountyjob(Globals.bountyjobs[hoveredIndex]);
 
 					AudioManager.PlaySound("signature");
 				}

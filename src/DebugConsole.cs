@@ -147,9 +147,6 @@ namespace bounty1
 
         public override void Draw2D(int elapsedTime)
         {
-            Vector2f starterPos = new Vector2f(20, LINEHEIGHT);
-            float wWidth = Globals.screenManager.App.Size.X;
-
             for (int i = 0; i < messages.Count; i++)
             {
                 DrawManager.Draw(messages[i]);

@@ -119,9 +119,9 @@ namespace bounty1
 		/// grid left of the injury column: entry 2 sits at y = 40 + 60 = 100. An empty array draws
 		/// nothing.
 		/// </summary>
-		public void UpdateShipStatus(ShipDamage[] injuries)
+		public void UpdateShipStatus(ShipDamage[] damages)
 		{
-			int len = injuries.Length;
+			int len = damages.Length;
 
 			shipDmgRectangles = new RectangleShape[len];
 			shipDmgText = new Text[len];
@@ -132,7 +132,7 @@ namespace bounty1
 				shipDmgRectangles[i].FillColor = new Color(0, 0, 0, 128);
 				shipDmgRectangles[i].Position = new Vector2f(Globals.screenManager.App.Size.X - 190 - 330, 40 + (i * 30));
 
-				shipDmgText[i] = new Text(injuries[i].GetName, TextManager.GetFont(Fonts.Default), 20);
+				shipDmgText[i] = new Text(damages[i].GetName, TextManager.GetFont(Fonts.Default), 20);
 				shipDmgText[i].Position = shipDmgRectangles[i].Position;
 			}
 		}
@@ -301,10 +301,9 @@ namespace bounty1
 			{
 				// The planet grid is only read after PathFinder accepts the tile, so an off-map
 				// tile cannot index out of range.
-				if (PathFinder.IsValid(new Vector2i(Globals.player.GetTile.X, Globals.player.GetTile.Y)))
+				if (PathFinder.IsValid(Globals.player.GetTile))
 				{
-					string text = Globals.player.GetCurrentPlanet.GetTiles[Globals.player.GetTile.X, Globals.player.GetTile.Y].GetName;
-					planetText.DisplayedString = text;
+					planetText.DisplayedString = Globals.player.GetCurrentPlanet.GetTiles[Globals.player.GetTile.X, Globals.player.GetTile.Y].GetName;
 				}
 				else
 				{
@@ -331,7 +330,7 @@ namespace bounty1
 			fuelText.DisplayedString = string.Format("FUEL {0}", Globals.ship.fuelAmount);
 			cashText.DisplayedString = string.Format("${0}", Globals.player.cash);
 			timeText.DisplayedString = Helpers.ParseTime(Globals.time);
-			dateText.DisplayedString = Helpers.ParseDate(Globals.date, 1970);
+			dateText.DisplayedString = Helpers.ParseDate(Globals.date, Globals.DEFAULTYEAR);
 
 			DrawManager.Draw(blackbar);
 			DrawManager.Draw(fuelText);

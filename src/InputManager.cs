@@ -159,7 +159,7 @@ namespace bounty1
 
 		/// <summary>
 		/// Each row is a set of keys treated as one key by PressKey and HoldKey; a key appears in
-		/// at most one row, since GetKeyInt returns the first row it finds.
+		/// at most one row, since GetEquivalentKeys returns the first row it finds.
 		/// </summary>
 		static Keyboard.Key[][] equivalents;
 
@@ -387,7 +387,7 @@ namespace bounty1
 					return (JoyButtonPressed((int)controltype - 1, 1));
 				}
 			}
-			// Any other ButtonAction, or the mouse with an action besides normal and button1,
+			// Any other ButtonAction, or the mouse with an action besides button0 and button1,
 			// reports not pressed.
 			return false;
 		}
@@ -425,19 +425,19 @@ namespace bounty1
 			return false;
 		}
 		/// <summary>
-		/// Is the user holding down button iKey on joystick 'joyIndex'
+		/// Is the user holding down button iKey on joystick 'controltype'
 		/// </summary>
-		public static bool GetJoyButtonHeld(ControlType joyIndex, int iKey)
+		public static bool GetJoyButtonHeld(ControlType controltype, int iKey)
 		{
 			// GetJoyIndex maps every ControlType other than joystick1 to slot 1.
-			return joyButtonState[GetJoyIndex(joyIndex)][iKey];
+			return joyButtonState[GetJoyIndex(controltype)][iKey];
 		}
 		/// <summary>
-		/// Returns an X and Y axis vector for a specific joystick 'joyIndex'
+		/// Returns an X and Y axis vector for a specific joystick 'controltype'
 		/// </summary>
-		public static Vector2f GetJoyPosition(ControlType joyIndex)
+		public static Vector2f GetJoyPosition(ControlType controltype)
 		{
-			return new Vector2f(joyAxisStateX[GetJoyIndex(joyIndex)], joyAxisStateY[GetJoyIndex(joyIndex)]);
+			return new Vector2f(joyAxisStateX[GetJoyIndex(controltype)], joyAxisStateY[GetJoyIndex(controltype)]);
 		}
 		/// <summary>
 		/// Returns an X and Y axis vector for a joystick at a specific index (for debugging)
@@ -466,9 +466,9 @@ namespace bounty1
 		/// <summary>
 		/// Fetches the index the joystick corresponds to
 		/// </summary>
-		static int GetJoyIndex(ControlType joyIndex)
+		static int GetJoyIndex(ControlType controltype)
 		{
-			switch(joyIndex)
+			switch(controltype)
 			{
 				case ControlType.joystick1:
 					return 0;
@@ -723,7 +723,7 @@ namespace bounty1
 		public static bool PressKey(Keyboard.Key key)
 		{
 			// Any key of the equivalence row triggers the check, not only the one passed.
-			Keyboard.Key[] keys = GetKeyInt(key);
+			Keyboard.Key[] keys = GetEquivalentKeys(key);
 			
 			foreach (Keyboard.Key iKey in keys)
 				if (KeyPressed((int)iKey))
@@ -736,7 +736,7 @@ namespace bounty1
 		/// </summary>
 		public static bool HoldKey(Keyboard.Key key)
 		{
-			Keyboard.Key[] keys = GetKeyInt(key);
+			Keyboard.Key[] keys = GetEquivalentKeys(key);
 
 			foreach (Keyboard.Key iKey in keys)
 				if (keyboardState[(int)iKey])
@@ -745,7 +745,7 @@ namespace bounty1
 			return false;
 		}
 
-		static Keyboard.Key[] GetKeyInt(Keyboard.Key key)
+		static Keyboard.Key[] GetEquivalentKeys(Keyboard.Key key)
 		{
 			for (int e = 0; e < equivalents.Length; ++e)
 			{

@@ -6,7 +6,7 @@ using SFML.Window;
 namespace bounty1
 {
 	/// <summary>
-	/// A basic SCreen for viewing joystick states
+	/// A basic screen for viewing joystick states
 	/// </summary>
 	public class JoystickViewer : Screen
     {
@@ -23,7 +23,7 @@ namespace bounty1
         Text[] textButton;
 
         /// <summary>
-        /// Shows 8 columns, while InputManager keeps only MAXJOYSTICKS axis and button slots.
+        /// Shows 8 columns, one for each of InputManager's MAXJOYSTICKS joystick slots.
         /// </summary>
         int MAXJOY = 8;
         int MAXJOYBUTTONS = 16;
@@ -63,14 +63,14 @@ namespace bounty1
             textPosition = new Text[MAXJOY];
             for (int i = 0; i < MAXJOY; ++i)
             {
-                textPosition[i] = new Text(string.Format(""), TextManager.GetFont(Fonts.thin), (uint)19);
+                textPosition[i] = new Text(string.Empty, TextManager.GetFont(Fonts.thin), (uint)19);
                 textPosition[i].Position = new Vector2f(50 + COLUMNWIDTH * i, 50 + 60);
             }
 
             textButton = new Text[MAXJOY];
             for (int i = 0; i < MAXJOY; ++i)
             {
-                textButton[i] = new Text(string.Format(""), TextManager.GetFont(Fonts.thin), (uint)19);
+                textButton[i] = new Text(string.Empty, TextManager.GetFont(Fonts.thin), (uint)19);
                 textButton[i].Position = new Vector2f(50 + COLUMNWIDTH * i, 50 + 120);
             }
 		}
@@ -84,8 +84,6 @@ namespace bounty1
             for (int i = 0; i < MAXJOY; ++i)
             {
                 connected[i] = InputManager.GetJoyConnectedByIndex(i);
-                // Reading by raw index reaches into InputManager's joystick arrays, which have
-                // fewer than 8 slots.
                 positions[i] = InputManager.GetJoyPositionByIndex(i);
                 for (int j = 0; j < MAXJOYBUTTONS; ++j)
                 {

@@ -61,15 +61,14 @@ namespace bounty1
             var width = Globals.screenManager.App.Size.X;
             var height = Globals.screenManager.App.Size.Y;
             backSprite = new Sprite[TOTALEVENTS];
-            // The total width counts PIPSIZE plus PIPGAP per pip, but placement uses a hard-coded
-            // 4 for the gap.
+            // The total width counts PIPSIZE plus PIPGAP per pip.
             var totalWidth = TOTALEVENTS * PIPGAP + TOTALEVENTS * PIPSIZE;
             for (var i = 0; i < backSprite.Length; i++)
             {
                 backSprite[i] = new Sprite(blankTexture);
                 // For example, on an 800-pixel-wide screen with 6 pips, totalWidth is 114, so the
                 // first pip sits at x = 343.
-                backSprite[i].Position = new Vector2f(width / 2f - totalWidth / 2f + i * (PIPSIZE + 4), height / 2f - PIPSIZE / 2f);
+                backSprite[i].Position = new Vector2f(width / 2f - totalWidth / 2f + i * (PIPSIZE + PIPGAP), height / 2f - PIPSIZE / 2f);
                 backSprite[i].Color = new Color(64, 64, 64);
 
             }

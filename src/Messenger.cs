@@ -100,7 +100,7 @@ namespace bounty1
 
 			Vector2f originPos = new Vector2f(40, Globals.screenManager.App.Size.Y - 144 - (activeMessages * 56));
 			
-			int spaces = 0;
+			int answeredCalls = 0;
 			int slot = 0;
 			
 			for (int i = 0; i < messages.Count; i++)
@@ -112,21 +112,21 @@ namespace bounty1
 						// Each waiting call becomes unread; the count decides whether the sound
 						// plays and what is returned.
 						messages[i].SetState(Message.MessageState.unread);
-						spaces++;
+						answeredCalls++;
 					}
 					
 					messages[i].SetPosition(originPos + new Vector2f(0, slot++ * 56));
 				}
 			}
 			
-			if (spaces > 0)
+			if (answeredCalls > 0)
 				AudioManager.PlaySound("warble");
 			
-			return spaces > 0;
+			return answeredCalls > 0;
 		}
 		
 		/// <summary>
-		/// Queued with a delay; it is not stacked until something calls OrderMessages.
+		/// Queued with a delay; it is not stacked until AnswerCalls or OrderMessages runs.
 		/// </summary>
 		public void AddMessage(string title, string text, Associate owner, float delaySeconds)
 		{

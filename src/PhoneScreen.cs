@@ -63,7 +63,7 @@ namespace bounty1
             phoneHousing.OutlineColor = Color.Black;
             phoneHousing.OutlineThickness = 8;
             phoneScreen = new RectangleShape(new Vector2f(SCREENWIDTH, PHONE_HEIGHT - MARGIN));
-            phoneScreen.FillColor = new Color(180, SCREENWIDTH, 160);
+            phoneScreen.FillColor = new Color(180, 210, 160);
             phoneScreen.OutlineColor = new Color(100, 192, 110);
             phoneScreen.OutlineThickness = 4;
 
@@ -168,36 +168,35 @@ namespace bounty1
             ClearEverything();
             backbutton.active = true;
 
-            // sender must be a PhoneButton from the contact list. OnClickBack passes null here
-            // only through OnClickContacts, never directly.
+            // sender is always a contact-list button; its parameter1 holds the index into
+            // Globals.buddies.
             int idx = ((PhoneButton)sender).parameter1;
 
-            string infostring = string.Format("{0}\n  HISTORY: {1}\n  ASSISTS: {2}",
+            infotext.DisplayedString = string.Format("{0}\n  HISTORY: {1}\n  ASSISTS: {2}",
                 Globals.buddies[idx].GetName, Globals.buddies[idx].history, Globals.buddies[idx].assists);
-            infotext.DisplayedString = infostring;
 
             PhoneButton btnAssist = new PhoneButton(0, 0, SCREENWIDTH, BUTTONHEIGHT, OnClickAssist);
             btnAssist.SetName("ASK FOR ASSIST");
             btnAssist.parameter1 = idx;
             // The four action buttons stack at 90, 120, 150 and 180 pixels below the screen top,
-            // one BUTTONHEIGHT apart. MARGIN_LEFT and 60 are used only as pixel offsets here.
+            // one BUTTONHEIGHT apart.
             btnAssist.SetPosition((int)(phoneScreen.Position.X + phoneScreen.Size.X / 2)
-                    , (int)phoneScreen.Position.Y + MARGIN_LEFT);
+                    , (int)phoneScreen.Position.Y + 90);
             PhoneButton btnDate = new PhoneButton(0, 0, SCREENWIDTH, BUTTONHEIGHT, OnClickDate);
             btnDate.SetName("GO OUT ON DATE");
             btnDate.parameter1 = idx;
             btnDate.SetPosition((int)(phoneScreen.Position.X + phoneScreen.Size.X / 2)
-                    , (int)phoneScreen.Position.Y + MARGIN_LEFT + BUTTONHEIGHT);
+                    , (int)phoneScreen.Position.Y + 90 + BUTTONHEIGHT);
             PhoneButton btnFuel = new PhoneButton(0, 0, SCREENWIDTH, BUTTONHEIGHT, OnClickFuel);
             btnFuel.SetName("GET FUEL");
             btnFuel.parameter1 = idx;
             btnFuel.SetPosition((int)(phoneScreen.Position.X + phoneScreen.Size.X / 2)
-                    , (int)phoneScreen.Position.Y + MARGIN_LEFT + 60);
+                    , (int)phoneScreen.Position.Y + 90 + BUTTONHEIGHT * 2);
             PhoneButton btnDog = new PhoneButton(0, 0, SCREENWIDTH, BUTTONHEIGHT, OnClickDog);
             btnDog.SetName("GET RANDOM DOG");
             btnDog.parameter1 = idx;
             btnDog.SetPosition((int)(phoneScreen.Position.X + phoneScreen.Size.X / 2)
-                    , (int)phoneScreen.Position.Y + MARGIN_LEFT + MARGIN_LEFT);
+                    , (int)phoneScreen.Position.Y + 90 + BUTTONHEIGHT * 3);
 
             contactInfoButtons.Add(btnAssist);
             contactInfoButtons.Add(btnDate);
@@ -242,9 +241,7 @@ namespace bounty1
             int idx = ((PhoneButton)sender).parameter1;
             string name = Globals.buddies[idx].GetName;
             string dog = string.Format("{0}.", Globals.nameGenerator.GetName("dog"));
-            // The reply delay is 5 to BURNER_COST. BURNER_COST is reused here only as a number, so
-            // changing the blast price also changes this delay.
-            Globals.player.GetMessenger.AddMessage(name, dog, null, Helpers.RandInt(5, BURNER_COST));
+            Globals.player.GetMessenger.AddMessage(name, dog, null, Helpers.RandInt(5, 10));
             ExitScreen();
         }
 
@@ -288,8 +285,8 @@ namespace bounty1
         private void OnClickBack(object sender, System.EventArgs e)
         {
             // Back goes up one level per state. From associateInfo, a dummy button carrying
-            // currentBountyIdx is used to reopen the same bounty. mainmenu and bountyinfo's parent
-            // have no branch, and the back button is inactive on the main menu.
+            // currentBountyIdx is used to reopen the same bounty. mainmenu has no branch, since the
+            // back button is inactive on the main menu.
             if (phoneState == PhoneStates.bountyinfo)
             {
                 OnClickBounties(null, null);

@@ -276,14 +276,14 @@ namespace bounty1
         /// Removes a screen by type. If several screens of the
         /// same type exists, remove all of them.
         /// </summary>
-        /// <param name="screen">The type to remove.</param>
-        public void RemoveScreen(Type screen)
+        /// <param name="screenType">The type to remove.</param>
+        public void RemoveScreen(Type screenType)
         {
             // Screens are only marked through KillScreen; they are taken off the list later,
             // during Update.
             for (var i = 0; i < screens.Count; i++)
             {
-                if (screens[i].GetType() == screen)
+                if (screens[i].GetType() == screenType)
                 {
                     screens[i].KillScreen();
                 }
@@ -376,11 +376,11 @@ namespace bounty1
                 screens[i].Update(elapsedTime);
             }
 
-            //Backquote to open console
             if (InputManager.PressKey(Keyboard.Key.F11) && GetTopscreenName() != "DebugMenu")
             {
                 AddScreen(new DebugMenu());
             }
+            //Backquote to open console
             if (InputManager.PressKey(Keyboard.Key.Tilde) && GetTopscreenName() != "DebugConsole")
             {
                 AddScreen(new DebugConsole());

@@ -268,7 +268,7 @@ namespace bounty1
             if(HunterInBar == true)
             {
                 // The size varies around 35 points, giving a pulsing effect.
-                hunterText.CharacterSize = (uint)((float)35 + Helpers.Pulse(2f, 4f));
+                hunterText.CharacterSize = (uint)(35 + Helpers.Pulse(2f, 4f));
                 DrawManager.Draw(hunterText);
             }
         }

@@ -237,13 +237,13 @@ namespace bounty1
         {
             SpriteData spriteData = DrawManager.GetSpriteData(buttons[index].name);
 
-            string infoText = string.Format("w: {0}  h: {1}\nx: {2} y: {3}", spriteData.Width, spriteData.Height, spriteData.StartX, spriteData.StartY);
+            string infoString = string.Format("w: {0}  h: {1}\nx: {2} y: {3}", spriteData.Width, spriteData.Height, spriteData.StartX, spriteData.StartY);
             Vector2f textPos = new Vector2f(InputManager.MousePosX, InputManager.MousePosY + COLUMNGAP);
 
             //draw sprite info near the mouse cursor
             Text info = this.infoText;
             info.Position = textPos;
-            info.DisplayedString = infoText;
+            info.DisplayedString = infoString;
             DrawManager.Draw(info);
 
         }

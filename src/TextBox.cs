@@ -139,10 +139,10 @@ namespace bounty1
         /// <summary>
         /// The caret is kept inside the new string.
         /// </summary>
-        public void SetFinalString(String name)
+        public void SetFinalString(String text)
         {
-            finalString = name;
-            cursorIndex = (int)Helpers.Clamp(cursorIndex, 0, finalString.Length);
+            finalString = text;
+            cursorIndex = Helpers.Clamp(cursorIndex, 0, finalString.Length);
         }
 
         private bool IsNumber(string txt)
@@ -225,9 +225,7 @@ namespace bounty1
                 return;
             }
 
-            int strCount = finalString.Length;
-
-            if (strCount <= 0)
+            if (finalString.Length <= 0)
             {
                 //blank
                 return;
@@ -252,7 +250,7 @@ namespace bounty1
 
         private void Delete()
         {
-            //delete a character behind the cursor
+            //delete the character after the cursor
 
            
 
@@ -261,9 +259,7 @@ namespace bounty1
                 return;
             }
 
-            int strCount = finalString.Length;
-
-            if (strCount <= 0)
+            if (finalString.Length <= 0)
             {
                 //blank
                 return;
@@ -280,14 +276,14 @@ namespace bounty1
         {
             //move the insertion cursor to the left by 1 position
 
-            cursorIndex = (int)Helpers.Clamp(cursorIndex - 1, 0, finalString.Length);
+            cursorIndex = Helpers.Clamp(cursorIndex - 1, 0, finalString.Length);
         }
 
         private void CursorIndexRight()
         {
             //move the insertion cursor to the right by 1 position
 
-            cursorIndex = (int)Helpers.Clamp(cursorIndex + 1, 0, finalString.Length);
+            cursorIndex = Helpers.Clamp(cursorIndex + 1, 0, finalString.Length);
         }
 
         /// <summary>

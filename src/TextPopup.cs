@@ -64,8 +64,8 @@ namespace bounty1
                 GenericArgs args = new GenericArgs();
                 args.string01 = result;
 
-                // onDone fires before ExitScreen, so the handler sees the popup still in
-                // TransitionOff-free state.
+                // onDone fires before ExitScreen, so the handler runs before the popup starts to
+                // transition off.
                 if (onDone != null) onDone.Invoke(this, args);
                 ExitScreen();
             }
@@ -117,36 +117,27 @@ namespace bounty1
             Vector2f center = Helpers.GetScreenCenter();
             int width = 640;
             int height = 200;
-            int buttonWidth = 520;
-            int buttonHeight = 50;
             // Distance from the popup's top edge to 1024 px; it is the start offset for the
             // slide-in.
-            float position = 1024f - (center.Y - height / 2.0f);
+            float slideStart = 1024f - (center.Y - height / 2.0f);
 
             Vector2f offset = new Vector2f(0, 0);
-            // Slides the popup by Transition, from position down through -40 to rest at 0.
-            offset.Y = Helpers.PopLerp(position, -40f, 0.0f, Transition);
+            // Slides the popup by Transition, from slideStart down through -40 to rest at 0.
+            offset.Y = Helpers.PopLerp(slideStart, -40f, 0.0f, Transition);
 
             center += offset;
             Vector2f topCorner = center + new Vector2f(width / -2, height / -2);
 
-            //Shadow
-            Vector2f buttonTopcorner = center + new Vector2f(buttonWidth / -2, buttonHeight / -2) + offset;
-            buttonTopcorner.Y -= 5;
-
             textBox.Draw(elapsedTime, offset, Transition);
 
             //Text: title
-            Vector2f position10 = topCorner + new Vector2f(width / 2, 30);
-            String myText = menuTitle;
-            DrawManager.Draw(TextManager.Make(myText, Fonts.Default, 22, position10, TextAlign.centerTop));
+            Vector2f titlePosition = topCorner + new Vector2f(width / 2, 30);
+            DrawManager.Draw(TextManager.Make(menuTitle, Fonts.Default, 22, titlePosition, TextAlign.centerTop));
 
 
             //Menu buttons
             for (int ii = 0; ii < menuButtons.Length; ++ii)
             {
-                Vector2f buttonPosition = new Vector2f(menuButtons[ii].PositionX, menuButtons[ii].PositionY);
-                buttonPosition += offset;
                 menuButtons[ii].Draw(offset);
             }
 
