@@ -44,7 +44,7 @@ namespace bounty1
 		public void SetWaitingTime(int startTime)
 		{
 			waitingTime[0] = startTime;
-			// The end time is 120 plus 0..10 after the start, in whatever units the caller passes.
+			// The end time is 120 plus 0..9 after the start, in whatever units the caller passes.
 			waitingTime[1] = startTime + WAIT_BASETIME + Helpers.RandInt(0, WAIT_VARTIME);
 		}
 		

@@ -141,8 +141,7 @@ namespace bounty1
                 {
                     try
                     {
-                        SoundBuffer tmpSoundBuffer = new SoundBuffer(path);
-                        tmpArray.Add(tmpSoundBuffer);
+                        tmpArray.Add(new SoundBuffer(path));
                         // Buffer indices follow only the successful loads, so a failed file shifts
                         // no later index.
                         assetDictionary.Add(bufferList[i], assetIndex);
@@ -252,8 +251,8 @@ namespace bounty1
                         return false;
                     }
 
-                    string cuetexture = fileContents.Substring(0, index2);
-                    string[] cuedata = Helpers.CommentStrip(cuetexture);
+                    string cueBody = fileContents.Substring(0, index2);
+                    string[] cuedata = Helpers.CommentStrip(cueBody);
                     fileContents = fileContents.Remove(0, index2 + 1);
                     
                     cueList.Add(new SoundCue(name, cuedata));
@@ -304,14 +303,14 @@ namespace bounty1
                 Helpers.WriteLog(string.Format("Missing sound shader: \"{0}\"", cueName));
                 return;
             }            
-            int soundCueHistory = GetSoundCueHistory(tmpIndex);
+            int bufferIndex = GetSoundCueHistory(tmpIndex);
             
-            if (soundCueHistory < 0)
+            if (bufferIndex < 0)
             {
                 Helpers.WriteLog(string.Format("Cannot find sound cue history: \"{0}\"", cueName));
                 return;
             }
-            PlaySound(soundCueHistory, pitch);
+            PlaySound(bufferIndex, pitch);
             
         }
 
@@ -319,9 +318,9 @@ namespace bounty1
         /// Steps through the cue history and reshuffles after its last entry, so multi-sound cues
         /// play each sound once per round in random order.
         /// </summary>
-        private static int GetSoundCueHistory(int bufferIndex)
+        private static int GetSoundCueHistory(int cueIndex)
         {
-            int soundsLength = soundCues[bufferIndex].Sounds.Length;
+            int soundsLength = soundCues[cueIndex].Sounds.Length;
             
             if (soundsLength <= 0)
             {
@@ -331,19 +330,19 @@ namespace bounty1
             // A single-sound cue always returns its first entry with no shuffle.
             if (soundsLength <= 1)
             {
-                return soundCues[bufferIndex].CueHistory[0];
+                return soundCues[cueIndex].CueHistory[0];
             }
             else
             {
-                if (soundCues[bufferIndex].PlayHistory >= (soundCues[bufferIndex].Sounds.Length-1))
+                if (soundCues[cueIndex].PlayHistory >= (soundCues[cueIndex].Sounds.Length-1))
                 {
-                    soundCues[bufferIndex].ShuffleArray();
+                    soundCues[cueIndex].ShuffleArray();
                 }
                 else
                 {
-                    soundCues[bufferIndex].UpdateHistory();
+                    soundCues[cueIndex].UpdateHistory();
                 }
-                return soundCues[bufferIndex].CueHistory[soundCues[bufferIndex].PlayHistory];
+                return soundCues[cueIndex].CueHistory[soundCues[cueIndex].PlayHistory];
             }
             
         }

@@ -88,8 +88,8 @@ namespace bounty1
             Gl.glVertexPointer(VERTEXDIMENSIONS, Gl.GL_FLOAT, 0, vertexPositions);
             Gl.glColorPointer(COLORDIMENSIONS, Gl.GL_FLOAT, 0, vertexColors);
             Gl.glTexCoordPointer(UVDIMENSIONS, Gl.GL_FLOAT, 0, vertexUVs);
-            // vertexCounter counts floats, so dividing by 3 gives the vertex count.
-            Gl.glDrawArrays(glDrawType, 0, vertexCounter / 3);
+            // vertexCounter counts floats, so dividing by VERTEXDIMENSIONS gives the vertex count.
+            Gl.glDrawArrays(glDrawType, 0, vertexCounter / VERTEXDIMENSIONS);
             // Resetting the counters starts a new batch; the arrays are overwritten rather than
             // cleared.
             vertexCounter = 0;

@@ -92,8 +92,8 @@ namespace bounty1
 
             // Both counters advance by two vertices: three floats per position and four per
             // colour.
-            vertexCounter += 3 * 2;
-            colorCounter += 4 * 2;
+            vertexCounter += VERTEXDIMENSIONS * 2;
+            colorCounter += COLORDIMENSIONS * 2;
         }
     }
 }

@@ -18,13 +18,13 @@ namespace bounty1
             vertexPositions[vertexCounter] = x;
             vertexPositions[vertexCounter + 1] = y;
             vertexPositions[vertexCounter + 2] = z;
-            vertexColors[colorCounter] = (float)color.R / 255f;
-            vertexColors[colorCounter + 1] = (float)color.G / 255f;
-            vertexColors[colorCounter + 2] = (float)color.B / 255f;
-            vertexColors[colorCounter + 3] = (float)color.A / 255f;
+            vertexColors[colorCounter] = color.R / 255f;
+            vertexColors[colorCounter + 1] = color.G / 255f;
+            vertexColors[colorCounter + 2] = color.B / 255f;
+            vertexColors[colorCounter + 3] = color.A / 255f;
 
-            vertexCounter += 3;
-            colorCounter += 4;
+            vertexCounter += VERTEXDIMENSIONS;
+            colorCounter += COLORDIMENSIONS;
         }
     }
 }

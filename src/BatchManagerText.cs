@@ -216,10 +216,10 @@ namespace bounty1
             // gradient-tinted.
             for (int i = 0; i < 16; i += 4)
             {
-                vertexColors[colorCounter + i + 0] = (float)color.R / 255f;
-                vertexColors[colorCounter + i + 1] = (float)color.G / 255f;
-                vertexColors[colorCounter + i + 2] = (float)color.B / 255f;
-                vertexColors[colorCounter + i + 3] = (float)color.A / 255f;
+                vertexColors[colorCounter + i + 0] = color.R / 255f;
+                vertexColors[colorCounter + i + 1] = color.G / 255f;
+                vertexColors[colorCounter + i + 2] = color.B / 255f;
+                vertexColors[colorCounter + i + 3] = color.A / 255f;
             }
 
             vertexUVs[uvCounter + 0] = left;

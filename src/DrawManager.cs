@@ -369,28 +369,28 @@ namespace bounty1
         }
 
         /// <summary>
-        /// Circle outline on the plane at z through the line batch; n is the step in degrees
-        /// between the corners, so 10 gives 36 segments.
+        /// Circle outline on the plane at z through the line batch; stepDegrees is the step in
+        /// degrees between the corners, so 10 gives 36 segments.
         /// </summary>
-        public static void DrawCircleBatch(float x, float y, int z, int radius, int n, Color color)
+        public static void DrawCircleBatch(float x, float y, int z, int radius, int stepDegrees, Color color)
         {
-            DrawCircle(batchManagerLines, x, y, z, radius, n, color);
+            DrawCircle(batchManagerLines, x, y, z, radius, stepDegrees, color);
         }
 
         /// <summary>
         /// Same as DrawCircleBatch, through the stippled line batch.
         /// </summary>
-        public static void DrawCircleStippleBatch(float x, float y, int z, int radius, int n, Color color)
+        public static void DrawCircleStippleBatch(float x, float y, int z, int radius, int stepDegrees, Color color)
         {
-            DrawCircle(batchManagerLinesStipple, x, y, z, radius, n, color);
+            DrawCircle(batchManagerLinesStipple, x, y, z, radius, stepDegrees, color);
         }
 
-        private static void DrawCircle(BatchManagerLines batch, float x, float y, int z, int radius, int n, Color color)
+        private static void DrawCircle(BatchManagerLines batch, float x, float y, int z, int radius, int stepDegrees, Color color)
         {
-            for (var angle = 0; angle < 360; angle += n)
+            for (var angle = 0; angle < 360; angle += stepDegrees)
             {
                 var start = Helpers.DegreeToRadian(angle);
-                var end = Helpers.DegreeToRadian(angle + n);
+                var end = Helpers.DegreeToRadian(angle + stepDegrees);
                 batch.AddLine(x + (float)Math.Cos(start) * radius, y + (float)Math.Sin(start) * radius, z,
                     x + (float)Math.Cos(end) * radius, y + (float)Math.Sin(end) * radius, z, color, color);
             }

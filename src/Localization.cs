@@ -174,10 +174,10 @@ namespace bounty1
 			if (stringDictionary == null)
 				return string.Format("ERR: {0}", keyName);
 			
-			string values;
-			if (stringDictionary.TryGetValue(keyName, out values))
+			string value;
+			if (stringDictionary.TryGetValue(keyName, out value))
 			{
-				return values;
+				return value;
 			}
 			return string.Format("ERR: {0}", keyName);
 		}

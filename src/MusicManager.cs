@@ -157,14 +157,14 @@ namespace bounty1
 			}
 		}
 		
-		private static int GetMusicIndex(string filename)
+		private static int GetMusicIndex(string musicName)
 		{
 			if (musicCues == null || musicCues.Length <= 0)
 				return -1;
 			
 			for (int i = 0; i < musicCues.Length; i++)
 			{
-				if (string.Compare(filename, musicCues[i].Name, true) == 0)
+				if (string.Compare(musicName, musicCues[i].Name, true) == 0)
 				{
 					return i;
 				}

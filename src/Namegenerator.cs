@@ -36,14 +36,14 @@ namespace bounty1
 			// Trailing padding is added after the last bracket.
 			fileString += "     ";
 
-			nameBank = ParseShader(fileString);
+			nameBank = ParseNameCategories(fileString);
 		}
 
 		/// <summary>
 		/// Each pass cuts one "category { ... }" block off the front of the text. Text before a '{'
 		/// becomes the trimmed category name. The body is split by CommentStrip.
 		/// </summary>
-		private string[][] ParseShader(string fileContents)
+		private string[][] ParseNameCategories(string fileContents)
 		{
 			//POPULATE NAME CATEGORIES LIST		
 			List<string> categories = new List<string>();
@@ -146,8 +146,8 @@ namespace bounty1
 
 			// The upper bound is treated as exclusive, matching the array length. For example, len
 			// = 5 gives indices 0 to 4.
-			int randomWord = Helpers.RandInt(0, len);
-			return nameBank[idx][randomWord];
+			int randomIndex = Helpers.RandInt(0, len);
+			return nameBank[idx][randomIndex];
 		}
 
 
@@ -220,16 +220,12 @@ namespace bounty1
 
 		public string GenerateAssociateName()
 		{
-			string name = string.Format("{0} ({1})", GetName("person"), GetName("associate"));
-
-			return name.ToUpper();
+			return string.Format("{0} ({1})", GetName("person"), GetName("associate")).ToUpper();
 		}
 
 		public string GenerateInjuryName()
 		{
-			string name = string.Format("{0} {1}", GetName("medical_adjective"), GetName("medical_noun"));
-
-			return name.ToUpper();
+			return string.Format("{0} {1}", GetName("medical_adjective"), GetName("medical_noun")).ToUpper();
 		}
 
 

@@ -166,8 +166,7 @@ namespace bounty1
 		{
 			// Writes every public field of OptionsData by reflection, taking the values from the
 			// current global options.
-			OptionsData _option = new OptionsData();
-			Type optionType = _option.GetType();
+			Type optionType = typeof(OptionsData);
 			FieldInfo[] infoPool = optionType.GetFields();
 
 			string output = string.Empty;

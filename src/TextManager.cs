@@ -173,16 +173,12 @@ namespace bounty1
         /// </summary>
         public static float GetStringWidth(string text, Fonts fontname, float fontSize)
         {
-            var newText = new Text(text, GetFont(fontname), (uint)fontSize);
-
-            return (newText.GetGlobalBounds().Width);
+            return new Text(text, GetFont(fontname), (uint)fontSize).GetGlobalBounds().Width;
         }
 
         public static float GetStringHeight(string text, Fonts fontname, float fontSize)
         {
-            var newText = new Text(text, GetFont(fontname), (uint)fontSize);
-
-            return (newText.GetGlobalBounds().Height);
+            return new Text(text, GetFont(fontname), (uint)fontSize).GetGlobalBounds().Height;
         }
 
         /// <summary>
