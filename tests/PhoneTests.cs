@@ -10,9 +10,9 @@ using Xunit;
 namespace bounty1.Tests
 {
     /// <summary>
-    /// Jobs 16 (recruit), 18, 28-33: the phone, its calls and messages, the associates, the burner
-    /// blast, the clock's expiry, and the bounty-hunter contacts, driven through a new run with the
-    /// game's own buttons and keys; then the rules they rest on.
+    /// The phone, its calls and messages, the associates, the burner blast, the clock's expiry, and
+    /// the bounty-hunter contacts recruited at the bar, driven through a new run with the game's own
+    /// buttons and keys; then the rules they rest on.
     /// </summary>
     public class PhoneTests
     {

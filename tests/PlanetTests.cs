@@ -10,8 +10,8 @@ using Xunit;
 namespace bounty1.Tests
 {
     /// <summary>
-    /// Jobs 20-25 (planets, landing, path finding, buildings, bounties, the player's health) through
-    /// a new run and the game's own buttons and keys; then the rules they rest on.
+    /// Planets, landing, path finding, buildings, bounties and the player's health, through a new
+    /// run and the game's own buttons and keys; then the rules they rest on.
     /// </summary>
     public class PlanetTests : IDisposable
     {

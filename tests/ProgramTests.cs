@@ -10,7 +10,7 @@ using Xunit;
 namespace bounty1.Tests
 {
     /// <summary>
-    /// Jobs 2-6: command line, settings file, log, crash report, language. What needs a fresh
+    /// Command line, settings file, log, crash report, language. What needs a fresh
     /// process (window options, first start, -mod, a crash) runs the built exe as a child with a
     /// HOME of its own, so its settings folder starts empty and the shared one is left alone.
     /// </summary>
@@ -128,7 +128,7 @@ namespace bounty1.Tests
 
         static string WindowName(string window) { return GameHost.Xdo("getwindowname " + window).Trim(); }
 
-        // ---- Job 2: command line ----
+        // ---- command line ----
 
         [Fact]
         public void CommandLineSizesPlacesTurnsSoundOffAndAddsTheMod()
@@ -180,7 +180,7 @@ namespace bounty1.Tests
             Assert.Equal(Path.Combine(GameHost.SettingsDirectory, "mods", "probe"), GameHost.Run(() => StorageManager.GetModFullPath("probe")));
         }
 
-        // ---- Job 3: settings file ----
+        // ---- settings file ----
 
         [Fact]
         public void SettingsFileIsWrittenWhenMissingAndReadOnTheNextStart()
@@ -257,7 +257,7 @@ namespace bounty1.Tests
             }
         }
 
-        // ---- Job 4: log ----
+        // ---- log ----
 
         [Fact]
         public void WriteLogGoesToTheLogFileAndTheDebugConsole()
@@ -269,7 +269,7 @@ namespace bounty1.Tests
             Assert.Equal(line, GameHost.Run(() => Globals.debugMessages.Last()));
         }
 
-        // ---- Job 5: crash report ----
+        // ---- crash report ----
 
         [Fact]
         public void CrashIsWrittenToTheFirstFreeFileShownAndAFailedSendEndsQuietly()
@@ -331,7 +331,7 @@ namespace bounty1.Tests
             }
         }
 
-        // ---- Job 6: language ----
+        // ---- language ----
 
         [Fact]
         public void LocalizationRules()
